@@ -13,7 +13,7 @@ public class ShopManager : MonoBehaviour {
 
     private static ShopManager instance;
 
-    string url = "http://203.0.113.10:10500/receiptverification.php";
+    string url = Environment.GetEnvironmentVariable("RECEIPT_SERVER_URL") ?? "http://127.0.0.1:10500/receiptverification.php";
 
     public static ShopManager Instance {
         get {

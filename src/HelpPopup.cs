@@ -1,0 +1,36 @@
+using UnityEngine;
+
+/// <summary>
+/// Explains what just happened (Popup_Help). The texts are the localization keys "end" + situation
+/// + "header" and "end" + situation + "info1", e.g. "endLose1header" (RaidSuccessPopup builds its
+/// info the same way).
+/// </summary>
+public class HelpPopup : MonoBehaviour {
+
+	public enum Situation {
+		None,
+		Lose,
+		Lose1,
+		AnotherCharacterPlay,
+		Raid1Clear,
+		Raid2Clear,
+		AbyssClear,
+		JinBossClear,
+	}
+
+	public UILabel t_head;
+	public UILabel t_info;
+
+	public void Init() {
+		t_head.text = Localization.Get("end" + MainManager.situ + "header");
+		t_info.text = Localization.Get("end" + MainManager.situ + "info1");
+	}
+
+	public void OnOk() {
+		// AnotherCharacterPlay stays until the next drawn hero is chosen (SoloCharacterPopup.OnOk
+		// reads it); any other situation is handled once shown.
+		if (MainManager.situ != Situation.AnotherCharacterPlay)
+			MainManager.situ = Situation.None;
+		Destroy(gameObject);
+	}
+}

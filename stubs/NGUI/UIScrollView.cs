@@ -1,0 +1,132 @@
+// Stand-in for NGUI (Tasharen): UIScrollView, UIWrapContent, UICenterOnChild and SpringPanel (no dragging; moves are instant).
+using UnityEngine;
+
+public class UIScrollView : MonoBehaviour {
+    public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
+
+    public Movement movement = Movement.Horizontal;
+
+    internal static UIScrollView FindAbove(Transform t) {
+        while (t != null) {
+            UIScrollView sv = t.GetComponent<UIScrollView>();
+            if (sv != null) return sv;
+            t = t.parent;
+        }
+        return null;
+    }
+}
+
+// Lays its children out in a row (itemSize apart) and reports each child's index to onInitializeItem.
+public class UIWrapContent : MonoBehaviour {
+    public delegate void OnInitializeItem(GameObject go, int wrapIndex, int realIndex);
+
+    public int itemSize = 100;
+    public bool cullContent = true;
+    public int minIndex;
+    public int maxIndex;
+    public OnInitializeItem onInitializeItem;
+
+    void Start() {
+        SortBasedOnScrollMovement();
+        WrapContent();
+    }
+
+    bool Horizontal {
+        get {
+            UIScrollView sv = UIScrollView.FindAbove(transform);
+            return sv == null || sv.movement != UIScrollView.Movement.Vertical;
+        }
+    }
+
+    // Places child i at i * itemSize along the scroll axis (downwards when vertical).
+    public void SortBasedOnScrollMovement() {
+        bool horizontal = Horizontal;
+        for (int i = 0; i < transform.childCount; i++) {
+            Transform t = transform.GetChild(i);
+            Vector3 p = t.localPosition;
+            t.localPosition = horizontal ? new Vector3(i * itemSize, p.y, p.z) : new Vector3(p.x, -i * itemSize, p.z);
+        }
+    }
+
+    // Calls onInitializeItem(child, childIndex, realIndex) for every child; realIndex is the child's
+    // slot along the axis, kept within [minIndex, maxIndex] (equal bounds mean no limit, as NGUI).
+    public void WrapContent() {
+        if (onInitializeItem == null) return;
+        bool horizontal = Horizontal;
+        for (int i = 0; i < transform.childCount; i++) {
+            Transform t = transform.GetChild(i);
+            float along = horizontal ? t.localPosition.x : -t.localPosition.y;
+            int real = itemSize != 0 ? Mathf.RoundToInt(along / itemSize) : i;
+            if (minIndex != maxIndex) real = Mathf.Clamp(real, Mathf.Min(minIndex, maxIndex), Mathf.Max(minIndex, maxIndex));
+            onInitializeItem(t.gameObject, i, real);
+        }
+    }
+}
+
+// Centres the scroll view on one of this object's children.
+public class UICenterOnChild : MonoBehaviour {
+    public delegate void OnCenterCallback(GameObject centeredObject);
+
+    public float springStrength = 8f;
+    public OnCenterCallback onCenter;
+    public SpringPanel.OnFinished onFinished;
+
+    GameObject mCenteredObject;
+    bool homeKnown;
+    Vector3 home;
+
+    public GameObject centeredObject { get { return mCenteredObject; } }
+
+    // Moves the scroll view (at once) so that target sits where the view's centre was at first, then
+    // calls onCenter(target) and onFinished.
+    public void CenterOn(Transform target) {
+        mCenteredObject = target != null ? target.gameObject : null;
+        UIScrollView sv = UIScrollView.FindAbove(transform);
+        if (sv != null && target != null) {
+            Transform panel = sv.transform;
+            if (!homeKnown) { home = panel.localPosition; homeKnown = true; }
+            Vector3 rel = target.position - panel.position;
+            Vector3 p = panel.localPosition;
+            if (sv.movement != UIScrollView.Movement.Vertical) p.x = home.x - rel.x;
+            if (sv.movement != UIScrollView.Movement.Horizontal) p.y = home.y - rel.y;
+            SpringPanel.Begin(panel.gameObject, p, springStrength);
+        }
+        if (onCenter != null) onCenter(mCenteredObject);
+        if (onFinished != null) onFinished();
+    }
+
+    // Centres on the active child nearest to the view's centre.
+    public void Recenter() {
+        UIScrollView sv = UIScrollView.FindAbove(transform);
+        Vector3 centre = sv != null ? sv.transform.position : transform.position;
+        if (sv != null && homeKnown) centre += home - sv.transform.localPosition;
+        Transform best = null;
+        float bestDist = float.MaxValue;
+        for (int i = 0; i < transform.childCount; i++) {
+            Transform t = transform.GetChild(i);
+            if (!t.gameObject.activeSelf) continue;
+            float d = (t.position - centre).sqrMagnitude;
+            if (d < bestDist) { bestDist = d; best = t; }
+        }
+        if (best != null) CenterOn(best);
+    }
+}
+
+// Moves a panel to a target position. Headless: the move completes at once.
+public class SpringPanel : MonoBehaviour {
+    public delegate void OnFinished();
+
+    public Vector3 target;
+    public float strength = 10f;
+    public OnFinished onFinished;
+
+    public static SpringPanel Begin(GameObject go, Vector3 pos, float strength) {
+        SpringPanel sp = go.GetComponent<SpringPanel>();
+        if (sp == null) sp = go.AddComponent<SpringPanel>();
+        sp.target = pos;
+        sp.strength = strength;
+        go.transform.localPosition = pos;
+        if (sp.onFinished != null) sp.onFinished();
+        return sp;
+    }
+}
