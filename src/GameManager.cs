@@ -890,7 +890,7 @@ public class GameManager : MonoBehaviour {
         }
     }
     public static void Action( KeyBoardManager.Type type = KeyBoardManager.Type.NagativeBad ) {
-        if(type == KeyBoardManager.Type.NagativeBad) {
+        if(type == KeyBoardManager.Type.Normal) {
             SoundManager.PlaySFX("Attack"+UserData.SelectCharacter);
             instance.character.Attack();
         } else if(type == KeyBoardManager.Type.Good) {

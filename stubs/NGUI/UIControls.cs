@@ -1,5 +1,6 @@
 // Stand-in for NGUI (Tasharen): UIWidgetContainer, UIButtonColor, UIButton, UIProgressBar, UISlider, UIToggle.
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 // Base of the interactive controls. A tap (the host sends "OnClick") on an enabled control sends
@@ -12,7 +13,17 @@ public class UIWidgetContainer : MonoBehaviour {
     protected void Notify() {
         if (string.IsNullOrEmpty(functionName)) return;
         GameObject receiver = eventReceiver != null ? eventReceiver : gameObject;
-        receiver.SendMessage(functionName, gameObject);
+        receiver.SendMessage(functionName, Argument(receiver));
+    }
+
+    // As an NGUI EventDelegate parameter set to this control: a handler taking a component (e.g.
+    // OnClick(UISprite)) gets this control's one; any other gets this GameObject.
+    object Argument(GameObject receiver) {
+        foreach (MonoBehaviour b in receiver.GetComponents<MonoBehaviour>())
+            foreach (MethodInfo m in b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if (m.Name == functionName && m.GetParameters().Length == 1 && typeof(Component).IsAssignableFrom(m.GetParameters()[0].ParameterType))
+                    return GetComponent(m.GetParameters()[0].ParameterType);
+        return gameObject;
     }
 }
 
@@ -24,7 +35,8 @@ public class UIButton : UIButtonColor {
     [SerializeField] string mNormalSprite;
 
     public bool isEnabled {
-        get { return mIsEnabled; }
+        // As NGUI, a disabled button component is not enabled either.
+        get { return mIsEnabled && enabled; }
         set { mIsEnabled = value; }
     }
 
@@ -39,7 +51,7 @@ public class UIButton : UIButtonColor {
     }
 
     public virtual void OnClick() {
-        if (mIsEnabled) Notify();
+        if (isEnabled) Notify();
     }
 }
 

@@ -49,7 +49,7 @@ public class UIWrapContent : MonoBehaviour {
     }
 
     // Calls onInitializeItem(child, childIndex, realIndex) for every child; realIndex is the child's
-    // slot along the axis, kept within [minIndex, maxIndex] (equal bounds mean no limit, as NGUI).
+    // slot along the axis around the start, kept within [minIndex, maxIndex] (equal bounds mean no limit, as NGUI).
     public void WrapContent() {
         if (onInitializeItem == null) return;
         bool horizontal = Horizontal;
@@ -57,6 +57,11 @@ public class UIWrapContent : MonoBehaviour {
             Transform t = transform.GetChild(i);
             float along = horizontal ? t.localPosition.x : -t.localPosition.y;
             int real = itemSize != 0 ? Mathf.RoundToInt(along / itemSize) : i;
+            // As NGUI, a child past half the row wraps round to the other side when that index is in range.
+            if (minIndex != maxIndex && real * 2 > transform.childCount && real - transform.childCount >= Mathf.Min(minIndex, maxIndex)) {
+                real -= transform.childCount;
+                t.localPosition = horizontal ? new Vector3(real * itemSize, t.localPosition.y, t.localPosition.z) : new Vector3(t.localPosition.x, -real * itemSize, t.localPosition.z);
+            }
             if (minIndex != maxIndex) real = Mathf.Clamp(real, Mathf.Min(minIndex, maxIndex), Mathf.Max(minIndex, maxIndex));
             onInitializeItem(t.gameObject, i, real);
         }

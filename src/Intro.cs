@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Start of the Intro scene: loads the hero table and the saved progress, sets the music and the
+/// language, then goes to Main. OptionPopup sends the player here after a language change.
+/// </summary>
+public class Intro : MonoBehaviour {
+
+	void Start() {
+		UserData.characterAttribute = CSVLoader.LoadSCVtoList(Resources.Load<TextAsset>("CharacterInfo").text);
+		UserData.Load();
+		UserData.LanguageLoad();
+		Localization.language = UserData.Language.ToString();
+		UserData.MusicLoad();
+		Application.LoadLevel("Main");
+	}
+}

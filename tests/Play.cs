@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The game and the engine stand-in keep their state in statics: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the example does (Intro, then Main), with saves in a fresh folder, and plays it
+/// with the example's commands.
+/// </summary>
+public static class Play {
+
+    public static string NewSave() {
+        string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    public static void Boot(string saveDir = null) {
+        // A tutorial left half way (a failed test) would fix every later hit.
+        TutoControl.tuto = false;
+        Host.Boot(saveDir ?? NewSave());
+        Host.Wait(0.2f);
+    }
+
+    /// Runs example commands, one a line as typed in the example; what they print.
+    public static string Do(params string[] lines) {
+        StringWriter output = new StringWriter();
+        foreach (string line in lines)
+            Assert.True(Host.Command(line, output), line);
+        return output.ToString();
+    }
+
+    /// On Main: the fight button's chapter map, then a tap on that chapter.
+    public static void Chapter(int chapter) {
+        Do("popup Popup_Map", "send UI_Popup/Popup_Map(Clone) OnChapter " + chapter, "wait 0.2");
+    }
+
+    /// A player past the first-time tutorial, in chapter 1 stage 1, after the title and the skipped
+    /// Start talk: the lane runs. The seed fixes the engine's rolls; with sureCritical every good
+    /// piece is a critical one, so the game's own System.Random crit rolls decide nothing either.
+    public static void ToLane(int seed = 1, bool sureCritical = false) {
+        Boot();
+        UserData.TutoClear = true;
+        UserData.equipItem.cri = Lock.Encrypt(sureCritical ? "100" : "0");
+        UnityEngine.Random.seed = seed;
+        Chapter(1);
+        Do("wait 1.6", "send GameManager OnSkip", "wait 0.1");
+        Assert.False(GameManager.instance.ui_talk.gameObject.activeSelf);
+        Assert.True(GameManager.touchEnable);
+    }
+
+    /// Waits until the bar covers a piece (a good one only, when asked) and taps attack; the type of
+    /// the piece the tap hits (OnAttack takes the highest type under the bar).
+    public static KeyBoardManager.Type Tap(bool good = false, float seconds = 20) {
+        for (float t = 0; t < seconds; t += Host.Frame) {
+            KeyBoardManager.Type top = KeyBoardManager.Type.Normal;
+            foreach (GameObject piece in KeyBoardManager.keyBoards)
+                if (piece.GetComponent<KeyBoardControl>().type > top)
+                    top = piece.GetComponent<KeyBoardControl>().type;
+            if (GameManager.touchEnable && KeyBoardManager.keyBoards.Count > 0 && (!good || top <= KeyBoardManager.Type.Good)) {
+                Host.Send("GameManager", "OnAttackButton");
+                return top;
+            }
+            Host.Wait(Host.Frame);
+        }
+        throw new Exception("no piece came under the bar in " + seconds + " s");
+    }
+
+    /// The monster has one HP left: the next hit clears the stage.
+    public static void LastHp() {
+        GameManager.instance.monster.currentHp = Lock.Encrypt("1");
+    }
+
+    public static void NoException() {
+        Assert.DoesNotContain(PlayerLoop.Log, line => line.StartsWith("[Exception]"));
+    }
+}
