@@ -61,6 +61,12 @@ public class BarControl : MonoBehaviour {
         return top == KeyBoardManager.Type.Normal || top == KeyBoardManager.Type.Good || top == KeyBoardManager.Type.FireBreath;
     }
 
+    // A piece that leaves (hit, blown up, or at the lane's end) shrinks where it is for a while: while
+    // it does, it is no longer under the bar.
+    void LateUpdate() {
+        KeyBoardManager.keyBoards.RemoveAll(keyBoard => !Alive(keyBoard.GetComponent<KeyBoardControl>()));
+    }
+
     void OnTriggerEnter2D(Collider2D col) {
         GameObject keyBoard = col.gameObject;
         if (keyBoard.tag != "KeyBoard" && keyBoard.tag != "NagativeKeyBoard") {

@@ -122,6 +122,7 @@ public class GameResultSystem : MonoBehaviour {
                     if (!Artifact.JinBoos())
                     {
                         UserData.ArtifactCount++;
+                        Common.PopupCreate("Popup_Congratulation").GetComponent<CongratulationPopup>().Init(CongratulationPopup.Type.Artifact);
                     }
                     AchievementManager.SubmitArtifact();
                 }

@@ -16,7 +16,7 @@ public class JinBossPopup : MonoBehaviour {
 
 	public void OnFight() {
 		Fight = Status.Fight;
-		StartChapter();
+		StartChapter(GameEnum.Talk.JinBossFight);
 	}
 
 	public void OnNotFight() {
@@ -25,13 +25,13 @@ public class JinBossPopup : MonoBehaviour {
 		Fight = Status.NotFight;
 		MonsterData.StageSetting();
 		Fight = Status.Fight;
-		StartChapter();
+		StartChapter(GameEnum.Talk.Start);
 	}
 
-	void StartChapter() {
-		// As at a chapter start: the chapter title, then the start talk, whose end creates the
-		// monster (and for the Jin boss leads on to its talk).
-		GameManager.instance.talkSituation = GameEnum.Talk.Start;
+	void StartChapter(GameEnum.Talk talk) {
+		// As at a chapter start: the chapter title, then the talk: the Jin boss's, whose end starts
+		// the fight, or the start talk, whose end creates the chapter's monster.
+		GameManager.instance.talkSituation = talk;
 		GameManager.instance.StartCoroutine("ChapterAnimation");
 		Destroy(gameObject);
 	}

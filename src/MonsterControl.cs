@@ -278,7 +278,7 @@ public class MonsterControl : MonoBehaviour
                 Vector3 pos = ch.gameObject.transform.position;
 
                 HudTextControl hud = PoolManager.Pools["Effect"].Spawn("HudText").GetComponent<HudTextControl>();
-                hud.Spawn(origDamage, pos, powerful ? HudTextControl.AttackType.Critical : HudTextControl.AttackType.Damage, 0.8f);
+                hud.Spawn(origDamage, pos, powerful ? HudTextControl.AttackType.CriDamage : HudTextControl.AttackType.Damage, 0.8f);
                 Transform ouch = PoolManager.Pools["Effect"].Spawn(MonsterData.ouch, (new Vector3(pos.x, pos.y + 0.1f, -1f)) + Random.insideUnitSphere * 0.12f, Quaternion.identity);
                 PoolManager.Pools["Effect"].Despawn(ouch, 0.5f);
 		}

@@ -16,7 +16,7 @@ public class RaidData : MonoBehaviour {
     public static int EnableCount = 0;
 
     // Per raid (index SelectRaid - 1).
-    public string[] type = new string[2];           // boss number, as MonsterData.Type
+    public string[] bossType = new string[2];       // boss number, as MonsterData.Type ("type" names the component in a prefab)
     public string[] model = new string[2];          // Monsters/Boss<model>, "bossname<model>"
     public string[] sound = new string[2];          // suffix of the Ouch, Block and MonsterAttack sounds
     public int[] hitSound = new int[2];
@@ -54,7 +54,7 @@ public class RaidData : MonoBehaviour {
         int raid = RaidMapControl.SelectRaid - 1;
 
         MonsterData.stageType = MonsterData.StageType.Boss;
-        MonsterData.Type = type[raid];
+        MonsterData.Type = bossType[raid];
         MonsterData.Model = model[raid];
         GameManager.instance.LastStage = true;
 

@@ -171,6 +171,7 @@ public class StatPointPopup : MonoBehaviour {
 		buttons[rd[0]].transform.localPosition = locations[0];
 		buttons[rd[1]].transform.localPosition = locations[1];
 		buttons[rd[2]].transform.localPosition = locations[2];
+		StartCoroutine(ButtonTweenEvent());
 	}
 
 	private IEnumerator ButtonTweenEvent()

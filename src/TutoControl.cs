@@ -84,7 +84,7 @@ public class TutoControl : MonoBehaviour {
 				t_text.text = Localization.Get("gametuto1");
 				
 			} else if (tutoCount == 3) {
-					DOTween.To(() => tweenstartscale, value => keyboard_4.transform.localScale = value, tweenendscale, 0.5f).SetEase(Ease.Linear).OnComplete(() => {
+					DOTween.To(() => tweenstartscale, value => keyboard_3.transform.localScale = value, tweenendscale, 0.5f).SetEase(Ease.Linear).OnComplete(() => {
 					keyboard_3.gameObject.SetActive(false);
 					
 				}).Play();

@@ -218,7 +218,7 @@ public class StagePlayTests {
         int gold = UserData.UserGold;
         Play.LastHp();
         Play.Tap(good: true);
-        string show = Play.Do("wait 4", "show");
+        string show = Play.Do("wait 4.5", "show");
         // The first level-up teaches the pick: min attack, max attack and HP (with a double gain).
         Assert.Contains("BT_MinAtk/Label: " + Localization.Get("minatk") + "\n+2", show);
         Assert.Contains("BT_MaxAtk/Label: " + Localization.Get("maxatk") + "\n+4", show);

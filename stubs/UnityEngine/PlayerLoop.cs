@@ -245,8 +245,8 @@ namespace UnityEngine {
 
         // --- levels ---
         internal static void LoadLevel(string name) {
-            if (inFrame) pendingLevel = name;
-            else DoLoadLevel(name);
+            // As Unity: the level is loaded at the end of the frame (the next one, when a host call comes between frames).
+            pendingLevel = name;
         }
         static void DoLoadLevel(string name) {
             foreach (GameObject go in objects.ToArray())
