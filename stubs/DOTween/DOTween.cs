@@ -7,7 +7,7 @@ using DG.Tweening.Plugins.Options;
 
 namespace DG.Tweening {
     public enum Ease {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
+        Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
         InQuart, OutQuart, InOutQuart, InExpo, OutExpo, InOutExpo, InBounce, OutBounce, InOutBounce
     }
 
@@ -28,14 +28,6 @@ namespace DG.Tweening {
         }
 
         static List<Tween> Live { get { return runner == null ? null : runner.tweens; } }
-
-        public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) {
-            var t = new TweenerCore<float, float, FloatOptions>(duration);
-            float s = 0f;
-            t.startup = () => s = getter();
-            t.apply = p => setter(s + (endValue - s) * p);
-            return Add(t);
-        }
 
         public static TweenerCore<int, int, NoOptions> To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration) {
             var t = new TweenerCore<int, int, NoOptions>(duration);
@@ -131,27 +123,6 @@ namespace DG.Tweening {
             return count;
         }
 
-        public static int KillAll(bool complete = false) {
-            List<Tween> live = Live;
-            if (live == null) return 0;
-            int count = 0;
-            foreach (Tween t in live.ToArray()) {
-                if (t.killed) continue;
-                count++;
-                t.Kill(complete);
-            }
-            live.Clear();
-            return count;
-        }
-
-        public static int TotalPlayingTweens() {
-            List<Tween> live = Live;
-            if (live == null) return 0;
-            int count = 0;
-            foreach (Tween t in live) if (!t.killed) count++;
-            return count;
-        }
-
         // One frame for every live tween; tweens created during the step start with the next one.
         internal static void Step(DOTweenComponent owner, float dt) {
             List<Tween> list = owner.tweens;
@@ -177,7 +148,6 @@ namespace DG.Tweening {
                 case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
                 case Ease.InOutSine: return (float)(1 - Math.Cos(t * Math.PI)) / 2f;
                 case Ease.InQuad: return t * t;
-                case Ease.OutQuad: return t * (2f - t);
                 case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
                 case Ease.InCubic: return t * t * t;
                 case Ease.OutCubic: return 1f - Pow(1f - t, 3);
@@ -193,7 +163,7 @@ namespace DG.Tweening {
                 case Ease.InBounce: return 1f - OutBounce(1f - t);
                 case Ease.OutBounce: return OutBounce(t);
                 case Ease.InOutBounce: return t < 0.5f ? (1f - OutBounce(1f - 2f * t)) / 2f : (1f + OutBounce(2f * t - 1f)) / 2f;
-                default: return t * (2f - t);   // Unset: DOTween's default OutQuad
+                default: return t * (2f - t);   // OutQuad
             }
         }
 

@@ -26,17 +26,12 @@ namespace DG.Tweening {
         float elapsed;
         int loop;
 
-        public object Id { get { return id; } }
-        public bool IsActive() { return !killed; }
-        public int CompletedLoops() { return loop; }
-
         public Tween SetEase(Ease ease) { this.ease = ease; return this; }
         public Tween SetLoops(int loops) { this.loops = loops < 0 ? -1 : Math.Max(loops, 1); return this; }
         public Tween SetLoops(int loops, LoopType loopType) { SetLoops(loops); this.loopType = loopType; return this; }
         public Tween SetDelay(float delay) { this.delay = delay; return this; }
         public Tween SetId(object id) { this.id = id; return this; }
         public Tween OnComplete(TweenCallback action) { onComplete = action; return this; }
-        public Tween Play() { return this; }   // tweens start on creation (autoPlay)
 
         // Kill now; with complete, jump to the end first and call OnComplete.
         public void Kill(bool complete = false) {
@@ -104,15 +99,7 @@ namespace DG.Tweening {
         }
     }
 
-    public abstract class Tweener : Tween {
-        public new Tweener SetEase(Ease ease) { base.SetEase(ease); return this; }
-        public new Tweener SetLoops(int loops) { base.SetLoops(loops); return this; }
-        public new Tweener SetLoops(int loops, LoopType loopType) { base.SetLoops(loops, loopType); return this; }
-        public new Tweener SetDelay(float delay) { base.SetDelay(delay); return this; }
-        public new Tweener SetId(object id) { base.SetId(id); return this; }
-        public new Tweener OnComplete(TweenCallback action) { base.OnComplete(action); return this; }
-        public new Tweener Play() { return this; }
-    }
+    public abstract class Tweener : Tween { }
 }
 
 namespace DG.Tweening.Core {
@@ -128,7 +115,7 @@ namespace DG.Tweening.Core {
         public new TweenerCore<T1, T2, TPlugOptions> SetDelay(float delay) { base.SetDelay(delay); return this; }
         public new TweenerCore<T1, T2, TPlugOptions> SetId(object id) { base.SetId(id); return this; }
         public new TweenerCore<T1, T2, TPlugOptions> OnComplete(TweenCallback action) { base.OnComplete(action); return this; }
-        public new TweenerCore<T1, T2, TPlugOptions> Play() { return this; }
+        public TweenerCore<T1, T2, TPlugOptions> Play() { return this; }   // tweens start on creation (autoPlay)
 
         // Quaternion tweens: the shortest-route flag only changes the turning direction; euler
         // angles are always interpolated as given (0 -> 360 is a full turn).
@@ -138,7 +125,6 @@ namespace DG.Tweening.Core {
 
 namespace DG.Tweening.Plugins.Options {
     public struct NoOptions { }
-    public struct FloatOptions { }
     public struct VectorOptions { }
     public struct ColorOptions { }
     public struct QuaternionOptions { }

@@ -4,13 +4,10 @@ using ES2Internal;
 
 public class ES2Settings {
     public string tag;
-    public string identifier;
 
-    /// <summary>"file?tag=name" sets the file and the tag.</summary>
+    /// <summary>"file?tag=name" sets the tag.</summary>
     public ES2Settings(string identifier) {
-        string tagFromIdentifier;
-        this.identifier = ES2Store.Split(identifier, out tagFromIdentifier);
-        tag = tagFromIdentifier;
+        ES2Store.Split(identifier, out tag);
     }
 }
 

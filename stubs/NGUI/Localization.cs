@@ -16,10 +16,6 @@ public static class Localization {
     static string[] mLanguages = new string[0];
     static string mLanguage = "English";
 
-    // The language names from the header line (English first in the game's file).
-    public static string[] knownLanguages {
-        get { return Table != null ? mLanguages : null; }
-    }
 
     // Setting it re-localizes: onLocalize, then every enabled UILocalize. An unknown language reads
     // the English column.

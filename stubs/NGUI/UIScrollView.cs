@@ -2,7 +2,7 @@
 using UnityEngine;
 
 public class UIScrollView : MonoBehaviour {
-    public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
+    public enum Movement { Horizontal, Vertical }
 
     public Movement movement = Movement.Horizontal;
 
@@ -21,7 +21,6 @@ public class UIWrapContent : MonoBehaviour {
     public delegate void OnInitializeItem(GameObject go, int wrapIndex, int realIndex);
 
     public int itemSize = 100;
-    public bool cullContent = true;
     public int minIndex;
     public int maxIndex;
     public OnInitializeItem onInitializeItem;
@@ -38,7 +37,6 @@ public class UIWrapContent : MonoBehaviour {
         }
     }
 
-    // Places child i at i * itemSize along the scroll axis (downwards when vertical).
     public void SortBasedOnScrollMovement() {
         bool horizontal = Horizontal;
         for (int i = 0; i < transform.childCount; i++) {
@@ -99,39 +97,16 @@ public class UICenterOnChild : MonoBehaviour {
         if (onCenter != null) onCenter(mCenteredObject);
         if (onFinished != null) onFinished();
     }
-
-    // Centres on the active child nearest to the view's centre.
-    public void Recenter() {
-        UIScrollView sv = UIScrollView.FindAbove(transform);
-        Vector3 centre = sv != null ? sv.transform.position : transform.position;
-        if (sv != null && homeKnown) centre += home - sv.transform.localPosition;
-        Transform best = null;
-        float bestDist = float.MaxValue;
-        for (int i = 0; i < transform.childCount; i++) {
-            Transform t = transform.GetChild(i);
-            if (!t.gameObject.activeSelf) continue;
-            float d = (t.position - centre).sqrMagnitude;
-            if (d < bestDist) { bestDist = d; best = t; }
-        }
-        if (best != null) CenterOn(best);
-    }
 }
 
 // Moves a panel to a target position. Headless: the move completes at once.
 public class SpringPanel : MonoBehaviour {
     public delegate void OnFinished();
 
-    public Vector3 target;
-    public float strength = 10f;
-    public OnFinished onFinished;
-
     public static SpringPanel Begin(GameObject go, Vector3 pos, float strength) {
         SpringPanel sp = go.GetComponent<SpringPanel>();
         if (sp == null) sp = go.AddComponent<SpringPanel>();
-        sp.target = pos;
-        sp.strength = strength;
         go.transform.localPosition = pos;
-        if (sp.onFinished != null) sp.onFinished();
         return sp;
     }
 }

@@ -1,72 +1,18 @@
-// Stand-in for NGUI (Tasharen): UITweener with TweenPosition and TweenScale, and EventDelegate for finished callbacks.
-using System;
-using System.Collections.Generic;
-using System.Reflection;
+// Stand-in for NGUI (Tasharen): UITweener with TweenPosition and TweenScale.
 using UnityEngine;
 
-// A callback: either a C# delegate, or a method (no parameters, public or private) by name on a
-// MonoBehaviour.
-[Serializable]
-public class EventDelegate {
-    public delegate void Callback();
-
-    public MonoBehaviour target;
-    public string methodName;
-    Callback callback;
-
-    public EventDelegate() { }
-    public EventDelegate(Callback call) { callback = call; }
-    public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
-
-    public void Execute() {
-        if (callback != null) { callback(); return; }
-        if (target == null || string.IsNullOrEmpty(methodName)) return;
-        for (Type type = target.GetType(); type != null; type = type.BaseType) {
-            MethodInfo m = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
-                null, Type.EmptyTypes, null);
-            if (m == null) continue;
-            try {
-                m.Invoke(target, null);
-            } catch (TargetInvocationException e) {
-                Debug.LogException(e.InnerException ?? e);
-            }
-            return;
-        }
-        Debug.LogError("EventDelegate: " + target.GetType().Name + " has no method " + methodName + "()");
-    }
-
-    // Runs each delegate; an exception in one is logged and the rest still run.
-    public static void Execute(List<EventDelegate> list) {
-        if (list == null) return;
-        foreach (EventDelegate d in list.ToArray()) {
-            if (d == null) continue;
-            try {
-                d.Execute();
-            } catch (Exception e) {
-                Debug.LogException(e);
-            }
-        }
-    }
-}
-
 // Runs while enabled: waits delay, then moves its factor 0 -> 1 over duration and samples it. A
-// finished Once tween disables itself and calls its finished callbacks:
-//   - onFinished: EventDelegates (from code),
-//   - callWhenFinished: a method name sent with SendMessage to eventReceiver (default: this object);
-//     both are plain fields a prefab sets, e.g. "eventReceiver": "@", "callWhenFinished": "OnTweenComplete".
+// finished Once tween disables itself and sends callWhenFinished (a prefab field) with SendMessage
+// to eventReceiver (default: this object).
 public abstract class UITweener : MonoBehaviour {
     public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
     public enum Style { Once, Loop, PingPong }
-
-    public static UITweener current;
 
     public Method method = Method.Linear;
     public Style style = Style.Once;
     public float delay;
     public float duration = 1f;
     public bool ignoreTimeScale = true;
-    public int tweenGroup;
-    public List<EventDelegate> onFinished = new List<EventDelegate>();
     public GameObject eventReceiver;
     public string callWhenFinished;
 
@@ -74,13 +20,6 @@ public abstract class UITweener : MonoBehaviour {
     [SerializeField] int mDirection = 1;
     bool mStarted;
     float mDelayLeft;
-
-    public float tweenFactor {
-        get { return mFactor; }
-        set { mFactor = Mathf.Clamp01(value); }
-    }
-
-    public int direction { get { return mDirection; } }
 
     void Update() {
         float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
@@ -116,14 +55,10 @@ public abstract class UITweener : MonoBehaviour {
     }
 
     void Finished() {
-        UITweener before = current;
-        current = this;
-        EventDelegate.Execute(onFinished);
         if (!string.IsNullOrEmpty(callWhenFinished)) {
             GameObject receiver = eventReceiver != null ? eventReceiver : gameObject;
             receiver.SendMessage(callWhenFinished);
         }
-        current = before;
     }
 
     public void Sample(float factor, bool isFinished) {
@@ -139,8 +74,6 @@ public abstract class UITweener : MonoBehaviour {
     protected abstract void OnUpdate(float factor, bool isFinished);
 
     public void Play() { Play(true); }
-    public void PlayForward() { Play(true); }
-    public void PlayReverse() { Play(false); }
 
     public void Play(bool forward) {
         mDirection = forward ? 1 : -1;
@@ -152,15 +85,6 @@ public abstract class UITweener : MonoBehaviour {
         mStarted = false;
         mFactor = mDirection < 0 ? 1f : 0f;
         Sample(mFactor, false);
-    }
-
-    public void SetOnFinished(EventDelegate.Callback del) {
-        onFinished.Clear();
-        onFinished.Add(new EventDelegate(del));
-    }
-
-    public void AddOnFinished(EventDelegate.Callback del) {
-        onFinished.Add(new EventDelegate(del));
     }
 }
 

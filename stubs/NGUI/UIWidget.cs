@@ -2,8 +2,6 @@
 using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour {
-    public abstract float alpha { get; set; }
-
     // The nearest UIRect on an ancestor object.
     public UIRect parent {
         get {
@@ -22,14 +20,13 @@ public class UIWidget : UIRect {
     [SerializeField] protected Color mColor = Color.white;
     [SerializeField] protected int mWidth = 100;
     [SerializeField] protected int mHeight = 100;
-    [SerializeField] protected int mDepth;
 
     public Color color {
         get { return mColor; }
         set { mColor = value; }
     }
 
-    public override float alpha {
+    public float alpha {
         get { return mColor.a; }
         set { Color c = mColor; c.a = value; mColor = c; }
     }
@@ -42,11 +39,6 @@ public class UIWidget : UIRect {
     public int height {
         get { return mHeight; }
         set { mHeight = value < 2 ? 2 : value; }
-    }
-
-    public int depth {
-        get { return mDepth; }
-        set { mDepth = value; }
     }
 
     // Size in the widget's own space (width x height, not scaled).
@@ -95,13 +87,7 @@ public class UILabel : UIWidget {
 }
 
 public class UIPanel : UIRect {
-    [SerializeField] float mAlpha = 1f;
     [SerializeField] int mDepth;
-
-    public override float alpha {
-        get { return mAlpha; }
-        set { mAlpha = Mathf.Clamp01(value); }
-    }
 
     public int depth {
         get { return mDepth; }

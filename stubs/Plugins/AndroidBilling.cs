@@ -38,9 +38,8 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
     public static Action<BillingResult> ActionProductConsumed;
     public static Action<BillingResult> ActionRetrieveProducsFinished;
 
-    // The account's owned purchases and the SKUs registered with addProduct (outlive the manager object).
+    // The account's owned purchases (outlive the manager object).
     private static readonly AndroidInventory _inventory = new AndroidInventory();
-    public static readonly List<string> Products = new List<string>();
     public static readonly List<string> Calls = new List<string>();
     public static bool IsConnected { get; private set; }
 
@@ -55,10 +54,9 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
         return p;
     }
 
-    // Clears inventory, products, calls, hooks, connection and the four callbacks (ShopManager subscribes again in Start).
+    // Clears inventory, calls, hooks, connection and the four callbacks (ShopManager subscribes again in Start).
     public static void TestReset() {
         _inventory.purchases.Clear();
-        Products.Clear();
         Calls.Clear();
         TestPaysNextPurchase = false;
         IsConnected = false;
@@ -86,9 +84,6 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 
     public void addProduct(string SKU) {
         Calls.Add("addProduct(" + SKU + ")");
-        if (!Products.Contains(SKU)) {
-            Products.Add(SKU);
-        }
     }
 
     public void purchase(string SKU) {

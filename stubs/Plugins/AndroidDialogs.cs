@@ -5,8 +5,7 @@ using UnityEngine;
 
 public enum AndroidDialogResult {
     YES,
-    NO,
-    CLOSED
+    NO
 }
 
 public class AndroidDialog {
@@ -27,12 +26,8 @@ public class AndroidDialog {
         return d;
     }
 
-    // The host's answer: closes the dialog and raises OnComplete(YES or NO).
-    public void Answer(bool yes) {
-        Finish(yes ? AndroidDialogResult.YES : AndroidDialogResult.NO);
-    }
-
-    // Answers the open dialog; false when none is open.
+    // The host's answer: closes the open dialog and raises OnComplete(YES or NO); false when none
+    // is open.
     public static bool AnswerOpen(AndroidDialogResult result) {
         AndroidDialog d = Open;
         if (d == null) {
@@ -57,11 +52,6 @@ public class AndroidDialog {
         } catch (Exception e) {
             Debug.LogException(e);
         }
-    }
-
-    // For tests: forgets every open dialog without answering.
-    public static void TestReset() {
-        opened.Clear();
     }
 }
 

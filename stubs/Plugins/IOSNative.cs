@@ -15,11 +15,7 @@ public enum IOSDialogResult {
 }
 
 public class ISN_Result {
-    public bool IsSucceeded { get; private set; }
-
-    public ISN_Result(bool success) {
-        IsSucceeded = success;
-    }
+    public bool IsSucceeded { get; }
 }
 
 public class IOSStoreKitResponse {

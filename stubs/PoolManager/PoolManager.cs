@@ -14,7 +14,6 @@ namespace PathologicalGames {
     public class SpawnPoolsDict {
         private readonly Dictionary<string, SpawnPool> pools = new Dictionary<string, SpawnPool>();
 
-        /// <summary>Makes a new GameObject of that name with a SpawnPool on it.</summary>
         public SpawnPool Create(string poolName) {
             GameObject go = new GameObject(poolName);
             SpawnPool pool = go.AddComponent<SpawnPool>();

@@ -112,7 +112,6 @@ namespace PathologicalGames {
             return inst;
         }
 
-        /// <summary>Deactivates the instance, puts it back under the pool and keeps it for reuse.</summary>
         public void Despawn(Transform instance) {
             PrefabPool pool = OwnerOf(instance);
             if (pool == null) {

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public enum SoundDuckingSetting {
-    DoNotDuck,
-    OnlyDuckVolume,
-    OnlyDuckPitch,
-    DuckAll
+    DoNotDuck
 }
 
 /// <summary>
@@ -90,19 +87,8 @@ public class SoundManager {
         loopSources.RemoveAll(aS => aS == null);
     }
 
-    /// <summary>For tests: forgets what played and clears the flags.</summary>
-    public static void Reset() {
-        Played.Clear();
-        loopSources.Clear();
-        CurrentConnection = "";
-        MusicPlaying = DisableBGM = DisableSFX = false;
-        CrossDuration = 1f;
-    }
-
     private static void Begin(AudioSource source, string clipName, bool looping) {
-        AudioClip clip = new AudioClip();
-        clip.name = clipName;
-        source.clip = clip;
+        source.clip = clipName;
         source.loop = looping;
         if (!DisableSFX)
             source.Play();

@@ -18,15 +18,9 @@ namespace Spine {
 
     public class Event {
         public EventData Data { get; private set; }
-        public float Time { get; private set; }
 
-        public Event(EventData data, float time = 0) {
+        public Event(EventData data) {
             Data = data;
-            Time = time;
-        }
-
-        public override string ToString() {
-            return Data.Name;
         }
     }
 
@@ -52,19 +46,6 @@ namespace Spine {
         public float Delay { get; internal set; }
         internal float elapsed;
         internal bool started;
-
-        /// <summary>Time inside the animation (wrapped when looping, clamped at the end otherwise).</summary>
-        public float Time {
-            get {
-                float len = Animation.Duration;
-                if (len <= 0) return 0;
-                return Loop ? elapsed % len : Math.Min(elapsed, len);
-            }
-        }
-
-        public override string ToString() {
-            return Animation.Name;
-        }
     }
 
     /// <summary>
@@ -78,20 +59,15 @@ namespace Spine {
         public event EventDelegate Event;
 
         internal readonly SkeletonAnimation owner;
-        private readonly SkeletonDataAsset data;
         private TrackEntry current;
         private readonly List<TrackEntry> queue = new List<TrackEntry>();
-
-        public AnimationState(SkeletonDataAsset data) {
-            this.data = data;
-        }
 
         internal AnimationState(SkeletonAnimation owner) {
             this.owner = owner;
         }
 
         private SpineAnimation Find(string name) {
-            SkeletonDataAsset asset = owner != null ? owner.skeleton.Data : data;
+            SkeletonDataAsset asset = owner.skeleton.Data;
             return asset != null ? asset.FindAnimation(name) : SkeletonDataAsset.Unknown(name);
         }
 
@@ -111,10 +87,6 @@ namespace Spine {
             else
                 queue.Add(entry);
             return entry;
-        }
-
-        public TrackEntry GetCurrent(int trackIndex) {
-            return current;
         }
 
         public void ClearTrack(int trackIndex) {
@@ -178,7 +150,7 @@ namespace Spine {
                     float t = k * len + ev.Key;
                     if (t <= from || t > to)
                         continue;
-                    Raise(e, new Spine.Event(ev.Value, ev.Key));
+                    Raise(e, new Spine.Event(ev.Value));
                     if (current != e)
                         return;
                 }

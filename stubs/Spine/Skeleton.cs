@@ -17,13 +17,7 @@ namespace Spine {
     }
 
     public class Slot {
-        public string Name { get; private set; }
-        public float R = 1, G = 1, B = 1;
         public float A { get; set; } = 1;
-
-        public Slot(string name) {
-            Name = name;
-        }
     }
 
     /// <summary>The skeleton built from a SkeletonDataAsset: its slots, and bones made on first lookup
@@ -40,7 +34,7 @@ namespace Spine {
             Slots = new List<Slot>();
             Bones = new List<Bone> { new Bone("root") };
             foreach (string name in data.SlotNames)
-                Slots.Add(new Slot(name));
+                Slots.Add(new Slot());
         }
 
         public Bone FindBone(string boneName) {

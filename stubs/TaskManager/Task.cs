@@ -19,14 +19,6 @@ public class Task {
             Start();
     }
 
-    public bool Running {
-        get { return running; }
-    }
-
-    public bool Paused {
-        get { return paused; }
-    }
-
     public void Start() {
         if (running || stopped)
             return;

@@ -19,19 +19,13 @@ namespace UnityEngine {
         public float length;
         public bool loop;
         public List<AnimationEvent> events = new List<AnimationEvent>();
-        public float frameRate = 60f;
-        public void AddEvent(AnimationEvent evt) { events.Add(evt); }
     }
 
     public sealed class AnimationState {
         internal bool playing, fresh;
         public AnimationClip clip { get; internal set; }
-        public string name { get; internal set; }
         public float speed { get; set; } = 1f;
         public float time { get; set; }
-        public float length { get { return clip.length; } }
-        public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
-        public bool enabled { get { return playing; } set { playing = value; } }
     }
 
     // Named clips advanced with scaled time * speed; events crossed are sent with SendMessage to the
@@ -48,24 +42,16 @@ namespace UnityEngine {
             if (states.TryGetValue(name, out AnimationState s)) return s;
             AnimationClip c = GetClip(name);
             if (c is null) return null;
-            return states[name] = new AnimationState { clip = c, name = name };
+            return states[name] = new AnimationState { clip = c };
         }
         public AnimationState this[string name] { get { return State(name); } }
         public AnimationClip GetClip(string name) {
             foreach (AnimationClip c in clips) if (!(c is null) && c.name == name) return c;
             return !(clip is null) && clip.name == name ? clip : null;
         }
-        public void AddClip(AnimationClip clip, string newName) {
-            if (clip.name != newName) { clip = (AnimationClip)clip.ShallowCopy(); clip.name = newName; }
-            clips.Add(clip);
-            states.Remove(newName);
-        }
-        public int GetClipCount() { return clips.Count; }
 
-        public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.playing) return true; return false; } }
         public bool IsPlaying(string name) { return states.TryGetValue(name, out AnimationState s) && s.playing; }
 
-        public bool Play() { return !(clip is null) && Play(clip.name); }
         // Stops the others; a clip already playing goes on from where it is.
         public bool Play(string animation) {
             AnimationState st = State(animation);
@@ -75,12 +61,7 @@ namespace UnityEngine {
             generation++;
             return true;
         }
-        public bool CrossFade(string animation) { return Play(animation); }
         public void Stop() { foreach (AnimationState s in states.Values) { s.playing = false; s.time = 0f; } generation++; }
-        public void Stop(string name) {
-            if (states.TryGetValue(name, out AnimationState s)) { s.playing = false; s.time = 0f; }
-            generation++;
-        }
 
         internal override void OnEngineEnable() { if (playAutomatically && !(clip is null)) Play(clip.name); }
 

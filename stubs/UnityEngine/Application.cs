@@ -5,10 +5,7 @@ using System.IO;
 using System.Text.Json;
 
 namespace UnityEngine {
-    public enum RuntimePlatform {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-        WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17, WP8Player = 18
-    }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
     public enum SystemLanguage {
         Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8,
@@ -25,11 +22,7 @@ namespace UnityEngine {
         // During a frame the level loads at the end of that frame; outside RunFrame at once.
         public static void LoadLevel(string name) { PlayerLoop.LoadLevel(name); }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return true; } }
         // Settable by the host (Unity's is read-only).
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
@@ -41,7 +34,7 @@ namespace UnityEngine {
 
     // Kept in <persistentDataPath>/PlayerPrefs.json, written on every change, re-read when the path changes.
     public sealed class PlayerPrefs {
-        static Dictionary<string, string> values = new Dictionary<string, string>();   // "s:", "i:" or "f:" + value
+        static Dictionary<string, string> values = new Dictionary<string, string>();   // "s:" + value
         static string loadedFrom;
         static readonly object gate = new object();
 
@@ -64,40 +57,21 @@ namespace UnityEngine {
             } catch (Exception e) { Debug.LogWarning("PlayerPrefs: cannot write " + FilePath + ": " + e.Message); }
         }
         static void Set(string key, string typed) { lock (gate) { Data()[key] = typed; Write(); } }
-        static string Get(string key, string prefix) {
+        static string Get(string key) {
             lock (gate) {
-                return Data().TryGetValue(key, out string v) && v.StartsWith(prefix, StringComparison.Ordinal) ? v.Substring(2) : null;
+                return Data().TryGetValue(key, out string v) && v.StartsWith("s:", StringComparison.Ordinal) ? v.Substring(2) : null;
             }
         }
 
         public static void SetString(string key, string value) { Set(key, "s:" + (value ?? "")); }
-        public static void SetInt(string key, int value) { Set(key, "i:" + value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public static void SetFloat(string key, float value) { Set(key, "f:" + value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
         public static string GetString(string key) { return GetString(key, ""); }
-        public static string GetString(string key, string defaultValue) { return Get(key, "s:") ?? defaultValue; }
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) {
-            string v = Get(key, "i:");
-            return v != null && int.TryParse(v, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int r) ? r : defaultValue;
-        }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) {
-            string v = Get(key, "f:");
-            return v != null && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float r) ? r : defaultValue;
-        }
-        public static bool HasKey(string key) { lock (gate) return Data().ContainsKey(key); }
-        public static void DeleteKey(string key) { lock (gate) { if (Data().Remove(key)) Write(); } }
-        public static void DeleteAll() { lock (gate) { Data().Clear(); Write(); } }
-        public static void Save() { lock (gate) { Data(); Write(); } }
+        public static string GetString(string key, string defaultValue) { return Get(key) ?? defaultValue; }
     }
 
     public sealed class Time {
         public static float deltaTime { get { return PlayerLoop.deltaTime; } }
         public static float unscaledDeltaTime { get { return PlayerLoop.unscaledDeltaTime; } }
         public static float time { get { return (float)PlayerLoop.time; } }
-        public static float unscaledTime { get { return (float)PlayerLoop.unscaledTime; } }
-        public static float realtimeSinceStartup { get { return (float)PlayerLoop.unscaledTime; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get { return PlayerLoop.FrameCount; } }
         // 0 pauses scaled time: deltaTime, time, WaitForSeconds, Invoke, Destroy delays, animations.
         public static float timeScale {
@@ -109,20 +83,12 @@ namespace UnityEngine {
     public sealed class Debug {
         static string Str(object message) { return message == null ? "Null" : message.ToString(); }
         public static void Log(object message) { PlayerLoop.AddLog("[Log] " + Str(message)); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { PlayerLoop.AddLog("[Warning] " + Str(message)); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { PlayerLoop.AddLog("[Error] " + Str(message)); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) {
             if (exception == null) { LogError("Null exception"); return; }
             PlayerLoop.AddLog("[Exception] " + exception.GetType().Name + ": " + exception.Message + " at " + Where(exception));
         }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static bool isDebugBuild { get { return true; } }
 
         static string Where(Exception e) {
             var st = new System.Diagnostics.StackTrace(e, true);
@@ -150,9 +116,6 @@ namespace UnityEngine {
         static readonly HashSet<KeyCode> pending = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
-        public static int touchCount { get { return 0; } }
         public static void SimulateKeyDown(KeyCode key) { lock (pending) pending.Add(key); }
         internal static void BeginFrame() {
             down.Clear();
@@ -164,8 +127,6 @@ namespace UnityEngine {
 
     public sealed class Screen {
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static int width { get; set; } = 720;
-        public static int height { get; set; } = 1280;
     }
     public sealed class SleepTimeout {
         public const int NeverSleep = -1;

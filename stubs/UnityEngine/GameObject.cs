@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
     public sealed class GameObject : Object {
         internal readonly List<Component> components = new List<Component>();
         internal bool ueInScene;              // false for prefab templates (assets) and objects being built
@@ -14,9 +12,6 @@ namespace UnityEngine {
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name) {
-            foreach (Type t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool ueInScene) {
             this.name = name;
             _transform = new Transform();
@@ -30,7 +25,6 @@ namespace UnityEngine {
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public bool activeSelf { get { return _activeSelf; } }
         internal bool activeSelfRaw { set { _activeSelf = value; } }
@@ -56,9 +50,10 @@ namespace UnityEngine {
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type componentType) {
             if (componentType == typeof(Transform)) return _transform;
-            foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (rt != null && !rt.IsAbstract && GetComponent(rt) is null) AddComponent(rt).ueAutoAdded = true;
+            foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true)) {
+                Type rt = rc.m_Type0;
+                if (rt != null && !rt.IsAbstract && GetComponent(rt) is null) AddComponent(rt).ueAutoAdded = true;
+            }
             return AttachNew(componentType, true);
         }
 
@@ -87,11 +82,6 @@ namespace UnityEngine {
             foreach (Component c in components) if (c is T t && !c.ueDestroyed) r.Add(t);
             return r.ToArray();
         }
-        public Component[] GetComponents(Type type) {
-            var r = new List<Component>();
-            foreach (Component c in components) if (!c.ueDestroyed && type.IsInstanceOfType(c)) r.Add(c);
-            return r.ToArray();
-        }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) {
             if (!includeInactive && !activeInHierarchy) return default(T);
@@ -115,42 +105,19 @@ namespace UnityEngine {
             foreach (Transform ch in go._transform.children)
                 if (!ch.ueGo.ueDestroyed && (includeInactive || ch.ueGo._activeSelf)) Collect(ch.ueGo, includeInactive, r);
         }
-        public T GetComponentInParent<T>() {
-            for (Transform t = _transform; !(t is null); t = t.ueParent) {
-                if (!t.ueGo.activeInHierarchy) continue;
-                T r = t.ueGo.GetComponent<T>();
-                if (r != null) return r;
-            }
-            return default(T);
-        }
 
         // Unity 4 shortcut properties.
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         // --- messages --- (public or private methods; sent to disabled behaviours too, not to inactive objects)
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) {
+        public void SendMessage(string methodName) { SendMessage(methodName, null); }
+        public void SendMessage(string methodName, object value) {
             if (ueDestroyed || (ueInScene && !activeInHierarchy)) return;
-            if (!PlayerLoop.SendToObject(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+            if (!PlayerLoop.SendToObject(this, methodName, value))
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) {
-            if (ueDestroyed || (ueInScene && !activeInHierarchy)) return;
-            bool any = false;
-            foreach (Transform t in GetComponentsInChildren<Transform>())
-                any |= PlayerLoop.SendToObject(t.ueGo, methodName, parameter);
-            if (!any && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
 
         // --- finding (active scene objects only) ---
@@ -173,11 +140,6 @@ namespace UnityEngine {
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag) {
             var r = new List<GameObject>();
             foreach (GameObject go in PlayerLoop.objects)

@@ -35,8 +35,6 @@ namespace UnityEngine {
 
         public static void Destroy(Object obj) { PlayerLoop.QueueDestroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { PlayerLoop.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { PlayerLoop.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { PlayerLoop.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target) {
             GameObject go = target as GameObject;
@@ -47,11 +45,7 @@ namespace UnityEngine {
 
         public static Object Instantiate(Object original) {
             if (original is null || original.ueDestroyed) throw new ArgumentException("The Object you want to instantiate is null.");
-            return Cloner.Instantiate(original, null, null);
-        }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-            if (original is null || original.ueDestroyed) throw new ArgumentException("The Object you want to instantiate is null.");
-            return Cloner.Instantiate(original, position, rotation);
+            return Cloner.Instantiate(original);
         }
 
         public static Object FindObjectOfType(Type type) {
@@ -86,10 +80,8 @@ namespace UnityEngine {
     // Honoured by AddComponent: the listed components are added first when missing.
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 
     public class ScriptableObject : Object {
@@ -99,30 +91,18 @@ namespace UnityEngine {
 
     public class TextAsset : Object {
         string _text;
-        public TextAsset() : this("") { }
         public TextAsset(string text) { _text = text ?? ""; }
         public string text { get { return _text; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(_text); } }
-        public override string ToString() { return _text; }
     }
 
-    public class Texture : Object {
-        public int width { get; set; }
-        public int height { get; set; }
-    }
-    public sealed class Texture2D : Texture {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-    }
+    public class Texture : Object { }
+    public sealed class Texture2D : Texture { }
     public class Material : Object {
         public Texture mainTexture { get; set; }
         public Color color { get; set; } = Color.white;
         public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
         public Material() { }
         public Material(Material source) { name = source.name; mainTexture = source.mainTexture; color = source.color; }
-    }
-    public sealed class AudioClip : Object {
-        public float length { get; set; }
     }
 
     // Deep copy of GameObject hierarchies (Object.Instantiate): new components are created with
@@ -131,7 +111,7 @@ namespace UnityEngine {
     internal static class Cloner {
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation) {
+        internal static Object Instantiate(Object original) {
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo is null) {
                 Object copy = original.ShallowCopy();
@@ -142,8 +122,8 @@ namespace UnityEngine {
             var map = new Dictionary<Object, Object>();
             GameObject root = CloneTree(srcGo, null, map);
             root.name = srcGo.name + "(Clone)";
-            root.transform.localPosition = position ?? srcGo.transform.position;
-            root.transform.localRotation = rotation ?? srcGo.transform.rotation;
+            root.transform.localPosition = srcGo.transform.position;
+            root.transform.localRotation = srcGo.transform.rotation;
             foreach (var pair in map)
                 if (pair.Key is Component sc && !(sc is Transform)) CopyFields(sc, (Component)pair.Value, map);
             PlayerLoop.AddToScene(root);

@@ -7,14 +7,10 @@ namespace UnityEngine {
     public class Collider : Component {
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        [SerializeField] bool m_IsTrigger;
-        public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
     }
     public sealed class BoxCollider : Collider {
         [SerializeField] Vector3 m_Size = Vector3.one;
-        [SerializeField] Vector3 m_Center;
         public Vector3 size { get { return m_Size; } set { m_Size = value; } }
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
     }
 
     public class Collider2D : Behaviour {
@@ -22,8 +18,6 @@ namespace UnityEngine {
         [SerializeField] Vector2 m_Offset;
         public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
         public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
-        public Vector2 center { get { return m_Offset; } set { m_Offset = value; } }
-        public Rigidbody2D attachedRigidbody { get { return ueGo.GetComponent<Rigidbody2D>(); } }
         // World axis-aligned box: position + offset, size times lossy scale.
         internal virtual bool GetBox(out Vector2 min, out Vector2 max) { min = max = Vector2.zero; return false; }
         internal bool Live { get { return !ueDestroyed && ueEnabled && ueGo.activeInHierarchy; } }
@@ -44,23 +38,15 @@ namespace UnityEngine {
     public sealed class Rigidbody2D : Component {
         [SerializeField] float m_GravityScale = 1f;
         [SerializeField] bool m_IsKinematic;
-        [SerializeField] float m_Mass = 1f;
         public float gravityScale { get { return m_GravityScale; } set { m_GravityScale = value; } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
-        public float mass { get { return m_Mass; } set { m_Mass = value > 0 ? value : 1e-4f; } }
         public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
-        // Force mode: the force acts over one physics step (0.02 s).
-        public void AddForce(Vector2 force) { if (!m_IsKinematic) velocity += force * (0.02f / m_Mass); }
-        public void Sleep() { velocity = Vector2.zero; }
-        public void WakeUp() { }
+        // Force mode: the force acts over one physics step (0.02 s) on a mass of 1.
+        public void AddForce(Vector2 force) { if (!m_IsKinematic) velocity += force * 0.02f; }
     }
 
     public class Collision2D {
         public GameObject gameObject { get; internal set; }
-        public Collider2D collider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
-        public Transform transform { get { return gameObject?.transform; } }
     }
 
     public class Physics2D {
@@ -73,7 +59,6 @@ namespace UnityEngine {
             if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) { Debug.LogError("IgnoreLayerCollision: layer numbers must be between 0 and 31"); return; }
             ignored[layer1, layer2] = ignored[layer2, layer1] = ignore;
         }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignored[layer1 & 31, layer2 & 31]; }
         internal static void Reset() {
             Array.Clear(ignored, 0, ignored.Length);
             triggerPairs.Clear();
@@ -124,8 +109,8 @@ namespace UnityEngine {
                         touching.Add(key);
                         if (contacts.Contains(key)) continue;
                         contacts.Add(key);
-                        events.Add((rb.gameObject, new Collision2D { gameObject = other.gameObject, collider = other, rigidbody = other.attachedRigidbody }));
-                        events.Add((other.gameObject, new Collision2D { gameObject = rb.gameObject, collider = own, rigidbody = rb }));
+                        events.Add((rb.gameObject, new Collision2D { gameObject = other.gameObject }));
+                        events.Add((other.gameObject, new Collision2D { gameObject = rb.gameObject }));
                     }
                 }
             }
@@ -184,15 +169,6 @@ namespace UnityEngine {
             names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI";
             names[8] = "Reward"; names[9] = "Floor";
         }
-        public int value;
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
         public static int NameToLayer(string layerName) { return layerName == null ? -1 : Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
-        public static int GetMask(params string[] layerNames) {
-            int m = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 }

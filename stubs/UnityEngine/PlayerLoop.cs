@@ -12,7 +12,7 @@ namespace UnityEngine {
         public static int FrameCount { get; private set; }
 
         internal static bool inFrame;
-        internal static double time, unscaledTime;
+        internal static double time;
         internal static float deltaTime, unscaledDeltaTime, timeScale = 1f;
 
         // Flat lists of live scene things; destroyed entries are dropped at the end of each frame.
@@ -32,7 +32,6 @@ namespace UnityEngine {
         }
         struct PendingDestroy { public Object obj; public double due; public int frame; }
 
-        // One frame of that unscaled length.
         public static void RunFrame(float seconds) {
             if (inFrame) throw new InvalidOperationException("PlayerLoop.RunFrame called during a frame");
             inFrame = true;
@@ -40,7 +39,6 @@ namespace UnityEngine {
                 FrameCount++;
                 unscaledDeltaTime = seconds;
                 deltaTime = seconds * timeScale;
-                unscaledTime += seconds;
                 time += deltaTime;
                 Input.BeginFrame();
                 ProcessDestroys(true);
@@ -79,7 +77,7 @@ namespace UnityEngine {
             objects.Clear(); behaviours.Clear(); colliders.Clear(); bodies.Clear(); animations.Clear();
             coroutines.Clear(); invokes.Clear(); destroys.Clear();
             pendingLevel = null;
-            time = unscaledTime = 0; deltaTime = unscaledDeltaTime = 0; timeScale = 1f;
+            time = 0; deltaTime = unscaledDeltaTime = 0; timeScale = 1f;
             FrameCount = 0;
             lock (Log) Log.Clear();
             Input.Reset();
@@ -264,7 +262,7 @@ namespace UnityEngine {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner, methodName = methodName };
             c.stack.Push(routine);
             coroutines.Add(c);
             c.Step();
@@ -297,11 +295,6 @@ namespace UnityEngine {
         internal static void CancelInvokes(MonoBehaviour target, string name) {
             foreach (InvokeCall i in invokes)
                 if (ReferenceEquals(i.target, target) && (name == null || i.name == name)) i.cancelled = true;
-        }
-        internal static bool IsInvoking(MonoBehaviour target, string name) {
-            foreach (InvokeCall i in invokes)
-                if (!i.cancelled && ReferenceEquals(i.target, target) && (name == null || i.name == name)) return true;
-            return false;
         }
         static void RunInvokes() {
             foreach (InvokeCall i in invokes.ToArray()) {

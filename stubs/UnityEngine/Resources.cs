@@ -18,7 +18,6 @@ namespace UnityEngine {
         internal static void ClearCache() { lock (cache) cache.Clear(); }
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         // null where nothing exists, as Unity.
         public static Object Load(string path, Type systemTypeInstance) {
@@ -38,13 +37,8 @@ namespace UnityEngine {
             }
             if (t == typeof(Texture) || t == typeof(Texture2D) || t == typeof(Material) || t == typeof(Object)) {
                 if (!File.Exists(basePath + ".png")) return null;
-                if (t == typeof(Material)) return new Material { name = name, mainTexture = new Texture2D(1, 1) { name = name } };
-                return Cached("tex:" + basePath, () => new Texture2D(1, 1) { name = name });
-            }
-            if (t == typeof(AudioClip)) {
-                foreach (string ext in new[] { ".wav", ".ogg", ".mp3" })
-                    if (File.Exists(basePath + ext)) return Cached("audio:" + basePath, () => new AudioClip { name = name });
-                return null;
+                if (t == typeof(Material)) return new Material { name = name, mainTexture = new Texture2D { name = name } };
+                return Cached("tex:" + basePath, () => new Texture2D { name = name });
             }
             // Other asset types load themselves (e.g. the Spine stand-in's SkeletonDataAsset).
             MethodInfo loader = t.GetMethod("LoadFromResources", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy, null, new[] { typeof(string) }, null);

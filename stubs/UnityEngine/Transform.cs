@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-    public enum Space { World = 0, Self = 1 }
-
     public class Component : Object {
         internal GameObject ueGo;
         internal bool ueAutoAdded;            // added by RequireComponent; a prefab's entry of that type reuses it
@@ -14,36 +12,21 @@ namespace UnityEngine {
         public Transform transform { get { return ueGo?.transform; } }
         public override string name { get { return ueGo?.name; } set { if (!(ueGo is null)) ueGo.name = value; } }
         public string tag { get { return ueGo.tag; } set { ueGo.tag = value; } }
-        public bool CompareTag(string tag) { return ueGo.tag == tag; }
 
         public T GetComponent<T>() { return ueGo.GetComponent<T>(); }
         public Component GetComponent(Type type) { return ueGo.GetComponent(type); }
-        public T[] GetComponents<T>() { return ueGo.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return ueGo.GetComponents(type); }
-        public T GetComponentInChildren<T>() { return ueGo.GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return ueGo.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return ueGo.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return ueGo.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return ueGo.GetComponentInParent<T>(); }
 
         public void SendMessage(string methodName) { ueGo.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { ueGo.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { ueGo.SendMessage(methodName, value, options); }
-        public void SendMessage(string methodName, SendMessageOptions options) { ueGo.SendMessage(methodName, options); }
-        public void BroadcastMessage(string methodName) { ueGo.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object parameter) { ueGo.BroadcastMessage(methodName, parameter); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { ueGo.BroadcastMessage(methodName, parameter, options); }
 
         // Unity 4 shortcut properties.
         public Renderer renderer { get { return ueGo.GetComponent<Renderer>(); } }
         public Rigidbody2D rigidbody2D { get { return ueGo.GetComponent<Rigidbody2D>(); } }
-        public Collider collider { get { return ueGo.GetComponent<Collider>(); } }
         public Collider2D collider2D { get { return ueGo.GetComponent<Collider2D>(); } }
         public ParticleSystem particleSystem { get { return ueGo.GetComponent<ParticleSystem>(); } }
         public Animation animation { get { return ueGo.GetComponent<Animation>(); } }
-        public AudioSource audio { get { return ueGo.GetComponent<AudioSource>(); } }
 
-        // Engine components (Animation, ParticleSystem, AudioSource) start playing here when enabled.
+        // Engine components (Animation, ParticleSystem) start playing here when enabled.
         internal virtual void OnEngineEnable() { }
     }
 
@@ -61,7 +44,7 @@ namespace UnityEngine {
         public bool isActiveAndEnabled { get { return m_Enabled && !(ueGo is null) && ueGo.activeInHierarchy; } }
     }
 
-    public class Transform : Component, IEnumerable {
+    public class Transform : Component {
         internal Transform ueParent;
         internal readonly List<Transform> children = new List<Transform>();
         Vector3 m_LocalPosition;
@@ -73,7 +56,6 @@ namespace UnityEngine {
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
         // World position is the parent's world position plus localPosition (no rotation or scale).
         public Vector3 position {
@@ -88,7 +70,6 @@ namespace UnityEngine {
             get { return ueParent is null ? m_LocalRotation : ueParent.rotation * m_LocalRotation; }
             set { m_LocalRotation = ueParent is null ? value : Quaternion.Inverse(ueParent.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale {
             get {
                 Vector3 s = m_LocalScale;
@@ -97,24 +78,14 @@ namespace UnityEngine {
                 return s;
             }
         }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo) {
-            position += relativeTo == Space.Self ? rotation * translation : translation;
-        }
-        public void Rotate(float xAngle, float yAngle, float zAngle) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(xAngle, yAngle, zAngle); }
-        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles.x, eulerAngles.y, eulerAngles.z); }
+        // Space.Self: along the object's own axes.
+        public void Translate(float x, float y, float z) { position += rotation * new Vector3(x, y, z); }
 
         // --- hierarchy ---
         public Transform parent { get { return ueParent; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (!(t.ueParent is null)) t = t.ueParent; return t; } }
         public int childCount { get { return children.Count; } }
-        public void SetParent(Transform parent) { SetParent(parent, true); }
         public void SetParent(Transform parent, bool worldPositionStays) {
             if (ReferenceEquals(parent, ueParent)) return;
             for (Transform t = parent; !(t is null); t = t.ueParent)
@@ -159,20 +130,6 @@ namespace UnityEngine {
             return cur;
         }
         public Transform FindChild(string name) { return Find(name); }
-        public bool IsChildOf(Transform parent) {
-            for (Transform t = this; !(t is null); t = t.ueParent) if (ReferenceEquals(t, parent)) return true;
-            return false;
-        }
-        public int GetSiblingIndex() { return ueParent is null ? 0 : ueParent.children.IndexOf(this); }
-        public void SetSiblingIndex(int index) {
-            if (ueParent is null) return;
-            List<Transform> list = ueParent.children;
-            list.Remove(this);
-            list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-        }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }
 
     public class UnityException : Exception {

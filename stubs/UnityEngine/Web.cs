@@ -9,8 +9,6 @@ namespace UnityEngine {
     public sealed class WWWForm {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public byte[] data { get { return new FormUrlEncodedContent(fields).ReadAsByteArrayAsync().Result; } }
     }
 
     // GET, or POST of the form's fields (application/x-www-form-urlencoded), started at once.
@@ -19,12 +17,8 @@ namespace UnityEngine {
         readonly CancellationTokenSource cts = new CancellationTokenSource();
         volatile bool done;
         string _error, _text = "";
-        byte[] _bytes = new byte[0];
 
-        public string url { get; }
-        public WWW(string url) : this(url, (WWWForm)null) { }
         public WWW(string url, WWWForm form) {
-            this.url = url;
             HttpRequestMessage req;
             try {
                 req = form == null ? new HttpRequestMessage(HttpMethod.Get, url)
@@ -34,7 +28,6 @@ namespace UnityEngine {
                 try {
                     using (HttpResponseMessage resp = await http.SendAsync(req, cts.Token)) {
                         byte[] body = await resp.Content.ReadAsByteArrayAsync();
-                        _bytes = body;
                         _text = Encoding.UTF8.GetString(body);
                         if (!resp.IsSuccessStatusCode) _error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
                     }
@@ -47,10 +40,8 @@ namespace UnityEngine {
         }
 
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
         public string error { get { return done ? _error : null; } }
         public string text { get { return done ? _text : ""; } }
-        public byte[] bytes { get { return done ? _bytes : new byte[0]; } }
         public void Dispose() { if (!done) cts.Cancel(); }
     }
 }
