@@ -50,7 +50,7 @@ public static class Host {
         PlayerLoop.RunFrame(Frame);
     }
 
-    /// Each active label's path and text, each bar's value and, in a game, the lane.
+    /// Each active label's path and text, each bar's value, on Main the hero's skeleton and, in a game, the lane.
     public static string Show() {
         StringBuilder sb = new StringBuilder();
         foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
@@ -59,6 +59,8 @@ public static class Host {
         foreach (UIProgressBar bar in UnityEngine.Object.FindObjectsOfType<UIProgressBar>())
             if (bar.gameObject.activeInHierarchy)
                 sb.AppendLine(PathOf(bar.transform) + " = " + bar.value.ToString("0.00"));
+        if (MainManager.instance != null)
+            sb.AppendLine("Hero: " + MainManager.instance.mainCharacter.GetComponent<SkeletonAnimation>().skeletonDataAsset.name);
         if (GameManager.instance != null && GameManager.instance.keyBoards.gameObject.activeInHierarchy) {
             // The lane: the bar's x, then each piece (type@x); * marks the pieces under the bar.
             sb.Append("Lane: bar " + GameManager.instance.bar.transform.position.x.ToString("0.00"));

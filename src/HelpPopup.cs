@@ -27,10 +27,23 @@ public class HelpPopup : MonoBehaviour {
 	}
 
 	public void OnOk() {
+		Situation shown = MainManager.situ;
 		// AnotherCharacterPlay stays until the next drawn hero is chosen (SoloCharacterPopup.OnOk
 		// reads it); any other situation is handled once shown.
-		if (MainManager.situ != Situation.AnotherCharacterPlay)
+		if (shown != Situation.AnotherCharacterPlay)
 			MainManager.situ = Situation.None;
 		Destroy(gameObject);
+
+		if (shown == Situation.Lose && !Artifact.JinBoos()) {
+			// Beaten by the Jin boss before all artifacts are found: another hero takes a turn. The
+			// hero popup shows the beaten one resting; the event leads to the next help.
+			Common.PopupCreate("Popup_Character").GetComponent<CharacterPopup>().anotherCharEvent = true;
+			Common.PopupCreate("Popup_Event");
+		} else if (shown == Situation.AnotherCharacterPlay) {
+			// The other hero is drawn free, over the open hero popup that SoloCharacterPopup.OnOk
+			// picks it in.
+			MainManager.ButtonSwitch = false;
+			Common.PopupCreate("Popup_Gacha");
+		}
 	}
 }

@@ -29,9 +29,26 @@ public class MainManager : MonoBehaviour {
     }
 
     void Start() {
-        // Whatever way a raid was left, Main is not a raid.
+        // A raid's hero switch (GameOverPopup.OnRaid) is for that raid only: the saved hero is back.
+        if (RaidData.RaidBattle) {
+            UserData.DataLoad<string>(ref UserData.selectCharacter, "selectCharacter");
+        }
+        // Whatever way a game was left, Main is not a raid and no tutorial is open.
         RaidData.RaidBattle = false;
         RaidMapControl.SelectRaid = 0;
+        TutoControl.tuto = false;
+
+        // The saved hero runs over its chapter's background, as the hero popup's Select shows it.
+        int map = UserData.UserChapter > 11 ? 11 : UserData.UserChapter;
+        BgEffect = Instantiate(Resources.Load<GameObject>("Effects/_eff/BG/" + map)) as GameObject;
+        for (int i = 0; i < Bg.Length; i++) {
+            Bg[i].renderer.material.mainTexture = Resources.Load<Texture2D>("BG/Chapter" + map + "/Bg" + i);
+        }
+        SkeletonAnimation hero = mainCharacter.GetComponent<SkeletonAnimation>();
+        hero.skeletonDataAsset = Resources.Load<SkeletonDataAsset>("Characters/Char" + UserData.SelectCharacter);
+        hero.Reset();
+        hero.AnimationName = "Run";
+        mainCharacter.transform.position = UserData.SelectCharacter == 16 ? new Vector3(-0.35f, -0.06f, -0.001f) : new Vector3(-0.25f, -0.06f, 0f);
 
         UserData.MusicLoad();
         Refresh();
@@ -46,6 +63,25 @@ public class MainManager : MonoBehaviour {
         if (mapShow) {
             mapShow = false;
             Common.PopupCreate("Popup_Map");
+        }
+    }
+
+    /// <summary>
+    /// The gacha button: a draw costs GachaControl.gachaGold, and the input stays locked until
+    /// GachaControl shows what was drawn.
+    /// </summary>
+    public void OnGacha() {
+        if (!ButtonSwitch) {
+            return;
+        }
+        int price = UserData.EncToDecInt(GachaControl.gachaGold);
+        if (UserData.UserGold >= price) {
+            UserData.UserGold -= price;
+            Refresh();
+            ButtonSwitch = false;
+            Common.PopupCreate("Popup_Gacha");
+        } else {
+            Common.PopupCreate("Popup_Message").GetComponent<MessagePopup>().Init("notenoughgold", true);
         }
     }
 

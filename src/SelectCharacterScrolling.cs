@@ -1,17 +1,20 @@
 using UnityEngine;
 
 /// <summary>
-/// Picks the hero browsed in CharacterPopup as the one to play, through the popup's own Select
-/// button (which swaps the main screen's hero and closes the popup).
+/// Picks the hero drawn in another hero's turn as the one to play, through CharacterPopup's own
+/// Select button (which swaps the main screen's hero and closes the popup).
 /// </summary>
 public class SelectCharacterScrolling : MonoBehaviour {
 
 	public void SelectCharacter() {
 		CharacterPopup characterPopup = CharacterPopup.popup.GetComponent<CharacterPopup>();
-		int index = UserData.EncToDecInt(characterPopup.select);
-		// Only an owned hero can be played; the refresh gives a hero drawn just now its Select button.
-		if (!UserData.EnctoDecBool(UserData.charInfo[index].own))
-			return;
+		// The hero just drawn is picked, and the carousel centres on it.
+		characterPopup.select = GachaControl.select;
+		foreach (CharacterItem item in characterPopup.grid.GetComponentsInChildren<CharacterItem>()) {
+			if (item.index == UserData.EncToDecInt(GachaControl.select))
+				characterPopup.grid.GetComponent<UICenterOnChild>().CenterOn(item.transform);
+		}
+		// The refresh gives a hero drawn just now its Select button.
 		characterPopup.CharacterInfoSetting();
 		characterPopup.Character();
 	}

@@ -110,6 +110,7 @@ public class MainScreenTests : IDisposable {
 
         Boot(dir);
         Assert.Equal(2, UserData.SelectCharacter);
+        Assert.EndsWith("Char2", MainManager.instance.mainCharacter.GetComponent<SkeletonAnimation>().skeletonDataAsset.name);
         Play.Do("popup Popup_Character");
         Assert.Equal("Corvin", Text(Hero + "SP_Tier/T_Name"));
         Host.Send(Hero + "Grid/15", "OnClick");
@@ -194,8 +195,16 @@ public class MainScreenTests : IDisposable {
     public void GachaGivesANewHeroThenLevelsAnOwnedOneToTheStatPick() {
         string dir = Boot();
         UnityEngine.Random.seed = 3;
-        Play.Do("popup Popup_Gacha");
+        Play.Do("send UI_Main/BT_Gacha OnClick");
+        Assert.Equal(Localization.Get("notenoughgold"), Text("UI_Popup/Popup_Message(Clone)/T_Message"));
+        Assert.False(Open("Popup_Gacha"));
+        UserData.UserGold = 600;
+        Play.Do("send UI_Main/BT_Gacha OnClick", "send UI_Main/BT_Gacha OnClick");
+        Assert.Equal("100", Text("UI_Main/T_Gold"));
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<GachaControl>());
         Host.Wait(7f);
+        Assert.True(MainManager.ButtonSwitch);
+        Assert.Equal(100, UserData.UserGold);
         Assert.False(Open("Popup_Gacha"));
         int hero = UserData.EncToDecInt(GachaControl.select);
         Assert.True(hero == 1 || hero == 2);
@@ -248,13 +257,7 @@ public class MainScreenTests : IDisposable {
         Host.Send("UI_Popup/Popup_Congratulation(Clone)/BT_Ok", "OnClick");
         Assert.Equal(Localization.Get("endLose1header"), Text("UI_Popup/Popup_Help(Clone)/T_Head"));
         Host.Send("UI_Popup/Popup_Help(Clone)/BT_Ok", "OnClick");
-
-        // The hero popup of another hero's turn previews the next artifact on closing.
-        Play.Do("popup Popup_Character");
-        Find("UI_Popup/Popup_Character(Clone)").GetComponent<CharacterPopup>().anotherCharEvent = true;
-        Host.Send(Hero + "BT_Back", "OnClick");
-        Assert.Equal(Localization.Get("nextartifact"), Text("UI_Popup/Popup_Congratulation(Clone)/Artifact/T_Head"));
-        Assert.Equal(Localization.Get("artifactname2"), Text("UI_Popup/Popup_Congratulation(Clone)/Artifact/T_Name"));
+        Assert.False(Open("Popup_Help"));
     }
 
     [Fact]
@@ -271,24 +274,31 @@ public class MainScreenTests : IDisposable {
     }
 
     [Fact]
-    public void MainShowsTheHelpAskedForAndTheEventLeadsToTheHelp() {
+    public void AfterJinsWinAnotherHeroIsDrawnFreePlayedAndTheNextArtifactShown() {
         Boot();
+        UserData.BossEvent = true;
         MainManager.situ = HelpPopup.Situation.Lose;
-        Play.Do("load Main");
-        Host.Wait(0.1f);
+        Play.Do("load Main", "wait 0.1");
         Assert.Equal(Localization.Get("endLoseheader"), Text("UI_Popup/Popup_Help(Clone)/T_Head"));
         Host.Send("UI_Popup/Popup_Help(Clone)/BT_Ok", "OnClick");
         Assert.Equal(HelpPopup.Situation.None, MainManager.situ);
-        Assert.False(Open("Popup_Help"));
-
-        Play.Do("popup Popup_Character");
-        Play.Do("popup Popup_Event");
-        Host.Wait(1.8f);
-        Assert.True(Open("Popup_Event"));
-        Host.Wait(0.3f);
+        Assert.Equal(Localization.Get("abyssrest"), Text(Hero + "BT_Character/Label"));
+        Host.Wait(2.1f);
         Assert.False(Open("Popup_Event"));
         Assert.Equal(Localization.Get("endAnotherCharacterPlayheader"), Text("UI_Popup/Popup_Help(Clone)/T_Head"));
-        Assert.Equal(HelpPopup.Situation.AnotherCharacterPlay, MainManager.situ);
+
+        Host.Send("UI_Popup/Popup_Help(Clone)/BT_Ok", "OnClick");
+        Assert.True(Open("Popup_Gacha"));
+        Host.Wait(7f);
+        int hero = UserData.EncToDecInt(GachaControl.select);
+        Host.Send("UI_Popup/Popup_SoloCharacter(Clone)/BT_Ok", "OnClick");
+        Assert.Equal(499, UserData.UserGold);
+        Assert.Equal(hero, UserData.SelectCharacter);
+        Assert.False(Open("Popup_Character"));
+        Assert.False(Open("Popup_SoloCharacter"));
+        Assert.Equal(HelpPopup.Situation.None, MainManager.situ);
+        Assert.Equal(Localization.Get("nextartifact"), Text("UI_Popup/Popup_Congratulation(Clone)/Artifact/T_Head"));
+        Assert.EndsWith("Char" + hero, MainManager.instance.mainCharacter.GetComponent<SkeletonAnimation>().skeletonDataAsset.name);
     }
 
     // ---- rules ----

@@ -225,7 +225,6 @@ public class ProgressTests {
         Assert.False(UserData.BossClear);
 
         // Once only: the next visit is the chapter's own first stage.
-        Play.Do("send UI_Popup/Popup_Help(Clone)/BT_Ok OnClick");
         Play.Chapter(11);
         Assert.Equal("LV.121", Text("UI_Game/T_MonsterLevel"));
         Assert.Equal(MonsterData.StageType.Normal, MonsterData.stageType);

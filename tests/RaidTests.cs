@@ -156,6 +156,9 @@ public class RaidTests {
         Assert.DoesNotContain("Popup_Loading", show);
         Assert.Equal(1, UserData.SelectCharacter);
         Assert.Equal(2, UserData.RaidTicket);
+        // The switch was for this raid only: on Main the saved hero is back.
+        Play.Do("wait 1.5", "send " + Over + "/BT_Ok OnClick", "wait 0.2");
+        Assert.Equal(0, UserData.SelectCharacter);
         Play.NoException();
     }
 

@@ -98,6 +98,20 @@ public class StagePlayTests {
     }
 
     [Fact]
+    public void AGameQuitMidTutorialLeavesTheNextGamesHitsRolled() {
+        Play.Boot();
+        Play.Chapter(1);
+        Play.Do("wait 1.2", Tuto, "key Escape", "wait 0.1", "send UI_Popup/Popup_GameOption(Clone)/BT_Quit OnClick", "wait 0.2");
+        Assert.Equal("Main", Application.loadedLevelName);
+        UserData.TutoClear = true;
+        Play.Chapter(1);
+        Play.Do("wait 1.6", "send GameManager OnSkip", "wait 0.1");
+        Play.Tap(good: true);
+        Assert.InRange(UserData.EncToDecInt(GameManager.instance.monster.currentHp), 0, 88);
+        Play.NoException();
+    }
+
+    [Fact]
     public void TheTalkGoesLineByLineAndItsEndStartsTheLane() {
         Play.Boot();
         UserData.TutoClear = true;
