@@ -13,7 +13,7 @@ public static class Common {
 	public static readonly string False = Lock.Encrypt("false");
 
 	// The app id, used for the store review address.
-	public const string packageName = "com.quaretor.comboknights";
+	public const string packageName = ShopManager.Identier;
 
 	/// <summary>
 	/// Instantiates Resources/Popup/name under the scene's "UI_Popup" object and returns it.

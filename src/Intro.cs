@@ -2,11 +2,13 @@ using UnityEngine;
 
 /// <summary>
 /// Start of the Intro scene: loads the hero table and the saved progress, sets the music and the
-/// language, then goes to Main. OptionPopup sends the player here after a language change.
+/// language, then goes to Main. OptionPopup sends the player here after a language change, from
+/// its pause: the program restarts unpaused.
 /// </summary>
 public class Intro : MonoBehaviour {
 
 	void Start() {
+		Time.timeScale = 1;
 		UserData.characterAttribute = CSVLoader.LoadSCVtoList(Resources.Load<TextAsset>("CharacterInfo").text);
 		UserData.Load();
 		UserData.LanguageLoad();

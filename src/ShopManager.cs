@@ -7,7 +7,7 @@ using DG.Tweening;
 
 public class ShopManager : MonoBehaviour {
 
-    const string Identier = "com.quaretor.comboknights";
+    public const string Identier = "com.quaretor.comboknights";
 
     const string publicKey = "YOUR_GOOGLE_PLAY_PUBLIC_KEY";
 
@@ -212,7 +212,7 @@ public class ShopManager : MonoBehaviour {
         #endregion
 
         #region 게임 결과 처리
-        if (GameManager.gameResultSystem) {
+        if (GameManager.gameResultSystem && GameManager.gameResultSystem.gameoverpopup) {
             if (item.Contains("char")) {
                 CharBuyPopupHide();
             }

@@ -136,21 +136,21 @@ public class StatPointPopup : MonoBehaviour {
 				buttons[3].transform.Find("Label").GetComponent<UILabel>().text 
 					= Localization.Get("cri") + "\n+"
 						+ ((Mathf.Round((UserData.GetCri(selectCharacter, clone.Cri(false) + UserData.EncToDecInt(bonus[3]) * levelupResult)
-						- UserData.GetCri(selectCharacter)) * 10)) * 0.1f) + "%";
+						- UserData.GetCri(selectCharacter)) * 10)) / 10f) + "%";
 			}
 			else if (i == 4)
 			{
 				buttons[4].transform.Find("Label").GetComponent<UILabel>().text 
 					= Localization.Get("cp") + "\n+"
 						+ ((Mathf.Round((UserData.GetCp(selectCharacter, clone.Cp(false) + UserData.EncToDecInt(bonus[4]) * levelupResult)
-						- UserData.GetCp(selectCharacter)) * 10)) * 0.1f) + "%";
+						- UserData.GetCp(selectCharacter)) * 10)) / 10f) + "%";
 			}
 			else if (i == 5)
 			{
 				buttons[5].transform.Find("Label").GetComponent<UILabel>().text 
 					= Localization.Get("evs") + "\n+"
 						+ ((Mathf.Round((UserData.GetEvs(selectCharacter, clone.Evs(false) + UserData.EncToDecInt(bonus[5]) * levelupResult)
-						- UserData.GetEvs(selectCharacter)) * 10)) * 0.1f) + "%";
+						- UserData.GetEvs(selectCharacter)) * 10)) / 10f) + "%";
 			}
 			
 		}

@@ -536,7 +536,7 @@ public class UserData
 				returnValue += Mathf.Round((Mathf.Pow(0.985f, (i-1))* 10)) * 0.1f;
 			}
 			returnValue += int.Parse(characterAttribute[selectchar][4]) + equipItem.Cri(true) + artiValue + charInfo[selectchar].overcome.Cri();
-			returnValue =Mathf.Round((Mathf.Min(returnValue + 5,100)) * 10) * 0.1f;
+			returnValue =Mathf.Round((Mathf.Min(returnValue + 5,100)) * 10) / 10f;
 			returnValue = Mathf.Min(returnValue,100);
 		}
 
@@ -562,7 +562,7 @@ public class UserData
 				returnValue += Mathf.Round((Mathf.Pow(0.99f, (i-1)) * 2 * 10)) * 0.1f;
 			}
 			returnValue += int.Parse(characterAttribute[selectchar][5]) + equipItem.Cp(true) + Artifact.Cp() +charInfo[selectchar].overcome.Cp();
-			returnValue =Mathf.Round(returnValue * 10) * 0.1f;
+			returnValue =Mathf.Round(returnValue * 10) / 10f;
 
 		}
 		
@@ -589,7 +589,7 @@ public class UserData
 				returnValue += Mathf.Round((Mathf.Pow(0.985f, (i-1))) * 10 ) *0.1f;
 			}
 			returnValue += int.Parse(characterAttribute[selectchar][6]) + equipItem.Evs(true) + Artifact.Evs() + charInfo[selectchar].overcome.Evs();
-			returnValue =Mathf.Round(returnValue * 10) * 0.1f;
+			returnValue =Mathf.Round(returnValue * 10) / 10f;
 		}
 		returnValue = Mathf.Min(returnValue, 66);
 		return returnValue;

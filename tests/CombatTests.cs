@@ -20,6 +20,7 @@ public class CombatTests : IDisposable {
         UserData.InAppAuto = false;
         GameManager.powerSkill = Common.False;
         AndroidInAppPurchaseManager.TestReset();
+        Environment.SetEnvironmentVariable("RECEIPT_SERVER_URL", null);
     }
 
     static void WaitFor(Func<bool> done, float seconds = 60) {
@@ -373,6 +374,7 @@ public class CombatTests : IDisposable {
     [Fact]
     public void AutoBattleNeedsItsPurchaseThenTheBarAttacksForThePlayer() {
         AndroidInAppPurchaseManager.TestReset();
+        using var server = Play.ReceiptServer();
         Lane(0, 0);
         GameManager gm = GameManager.instance;
         Play.Do("send GameManager OnAuto", "send UI_Popup/Popup_InAppAuto(Clone)/BT_Buy OnClick", "wait 0.1");
@@ -381,11 +383,13 @@ public class CombatTests : IDisposable {
         Play.Do("send UI_Popup/Popup_InAppAuto(Clone)/BT_Close OnClick");
         Assert.Null(Popup("Popup_InAppAuto"));
 
-        // The store gives the purchase back (a restore).
-        AndroidInAppPurchaseManager.TestAddOwned("combo_auto_01");
-        ShopManager.Instance.Restore();
-        Assert.Contains("Popup_Message(Clone)/T_Message: " + Localization.Get("autoonpopup"), Play.Do("wait 0.1", "send GameManager OnAuto", "show"));
-        Assert.True(UserData.Auto);
+        // Paid in the fight: auto starts at once, the popup closes and the purchase is confirmed.
+        AndroidInAppPurchaseManager.TestPaysNextPurchase = true;
+        Play.Do("send GameManager OnAuto", "send UI_Popup/Popup_InAppAuto(Clone)/BT_Buy OnClick");
+        Play.Until(() => UserData.Auto);
+        Assert.True(gm.tg_auto.value);
+        Assert.Null(Popup("Popup_InAppAuto"));
+        Assert.Equal(Localization.Get("purchasesuccess"), AndroidMessage.Last.title);
         // A tap is refused; the bar hits the good pieces itself.
         WaitFor(() => KeyBoardManager.keyBoards.Count > 0 && KeyBoardManager.keyBoards.All(p => p.tag == "KeyBoard"));
         int hp = MonsterHp;
@@ -446,7 +450,8 @@ public class CombatTests : IDisposable {
         Assert.Contains("SP_Tuto/T_Text: " + Localization.Get("leveltuto0"), Play.Do("show"));
         Assert.All(popup.buttons.Take(3), b => Assert.Equal(Vector3.one, b.transform.localScale));
         Assert.All(popup.buttons.Take(3), b => Assert.False(b.GetComponent<UIButton>().enabled));
-        Play.Do(stat + "SP_Tuto OnClick");
+        // A second tap while the card's collider is off (a second) is not taken.
+        Play.Do(stat + "SP_Tuto OnClick", stat + "SP_Tuto OnClick");
         Assert.Contains("SP_Tuto/T_Text: " + Localization.Get("leveltuto1"), Play.Do("show"));
         Play.Do("wait 1.1", stat + "SP_Tuto OnClick");
         Assert.Equal(new[] { false, false, true }, popup.buttons.Take(3).Select(b => b.GetComponent<UIButton>().enabled));

@@ -1,9 +1,6 @@
 using System;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -48,35 +45,6 @@ public class MainScreenTests : IDisposable {
     static void Own(int hero) {
         UserData.charInfo[hero].own = Common.True;
         UserData.ClassDataSave(UserData.charInfo, "charInfo");
-    }
-
-    static void Until(Func<bool> done) {
-        for (int i = 0; i < 300 && !done(); i++) {
-            Host.Wait(Host.Frame);
-            Thread.Sleep(5);
-        }
-    }
-
-    // A receipt server on a free local port that accepts every receipt.
-    static HttpListener ReceiptServer() {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop();
-        HttpListener server = new HttpListener();
-        server.Prefixes.Add(url);
-        server.Start();
-        new Thread(() => {
-            try {
-                while (true) {
-                    HttpListenerContext c = server.GetContext();
-                    c.Response.OutputStream.Write(Encoding.UTF8.GetBytes("1000"));
-                    c.Response.Close();
-                }
-            } catch (Exception) { }
-        }) { IsBackground = true }.Start();
-        Environment.SetEnvironmentVariable("RECEIPT_SERVER_URL", url);
-        return server;
     }
 
     // ---- jobs ----
@@ -158,13 +126,13 @@ public class MainScreenTests : IDisposable {
 
     [Fact]
     public void StoreGrantsAndSavesWhatIsPaidOrRestored() {
-        using (HttpListener server = ReceiptServer()) {
+        using (HttpListener server = Play.ReceiptServer()) {
             string dir = Boot();
             Play.Do("popup Popup_Character");
             Host.Send(Hero + "Grid/3", "OnClick");
             AndroidInAppPurchaseManager.TestPaysNextPurchase = true;
             Host.Send(Hero + "BT_Character", "OnClick");
-            Until(() => Owned(3));
+            Play.Until(() => Owned(3));
             Assert.True(Owned(3));
             Assert.Equal("Select", Text(Hero + "BT_Character/Label"));
             Host.Send(Hero + "BT_Back", "OnClick");
@@ -172,7 +140,7 @@ public class MainScreenTests : IDisposable {
             Play.Do("popup Popup_Gold");
             AndroidInAppPurchaseManager.TestPaysNextPurchase = true;
             Host.Send("UI_Popup/Popup_Gold(Clone)/BT_InApp", "OnClick");
-            Until(() => UserData.UserGold > 499);
+            Play.Until(() => UserData.UserGold > 499);
             Assert.Equal(5499, UserData.UserGold);
             Assert.Equal(5499.ToString("N0"), Text("UI_Main/T_Gold"));
             Assert.False(Open("Popup_Gold"));

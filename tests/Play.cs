@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -76,5 +80,35 @@ public static class Play {
 
     public static void NoException() {
         Assert.DoesNotContain(PlayerLoop.Log, line => line.StartsWith("[Exception]"));
+    }
+
+    /// Runs frames until done, giving the receipt server's thread time to answer.
+    public static void Until(Func<bool> done) {
+        for (int i = 0; i < 300 && !done(); i++) {
+            Host.Wait(Host.Frame);
+            Thread.Sleep(5);
+        }
+    }
+
+    // A receipt server on a free local port that accepts every receipt.
+    public static HttpListener ReceiptServer() {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+        probe.Stop();
+        HttpListener server = new HttpListener();
+        server.Prefixes.Add(url);
+        server.Start();
+        new Thread(() => {
+            try {
+                while (true) {
+                    HttpListenerContext c = server.GetContext();
+                    c.Response.OutputStream.Write(Encoding.UTF8.GetBytes("1000"));
+                    c.Response.Close();
+                }
+            } catch (Exception) { }
+        }) { IsBackground = true }.Start();
+        Environment.SetEnvironmentVariable("RECEIPT_SERVER_URL", url);
+        return server;
     }
 }

@@ -106,6 +106,7 @@ public class ProgressTests {
         Play.Chapter(1);
         Play.Do("key Escape", "wait 0.1");
         Assert.Equal(0, Time.timeScale);
+        Assert.Null(Find(Option + "TG_BGM"));
         Play.Do("send " + Option + "BT_Resume OnClick");
         Assert.Equal(1, Time.timeScale);
         Assert.False(Open("Popup_GameOption"));
@@ -116,28 +117,34 @@ public class ProgressTests {
         Assert.Equal("Main", Application.loadedLevelName);
         Assert.Equal(1, Time.timeScale);
 
-        Play.Do("popup Popup_GameOption", "wait 0.1");
-        Assert.True(Find(Option + "TG_English").GetComponent<UIToggle>().value);
-        Play.Do("send " + Option + "TG_BGM OnClick", "send " + Option + "TG_SFX OnClick");
+        // Main's own option popup: language flags, sound toggles and the account buttons.
+        const string Main = "UI_Popup/Popup_Option(Clone)/";
+        Play.Do("popup Popup_Option", "wait 0.1");
+        Assert.True(Find(Main + "TG_English").GetComponent<UIToggle>().value);
+        Play.Do("send " + Main + "TG_BGM OnClick", "send " + Main + "TG_SFX OnClick");
         Assert.Equal("False", PlayerPrefs.GetString("BGM"));
         Assert.Equal("False", PlayerPrefs.GetString("SFX"));
-        Play.Do("send " + Option + "TG_Korea OnClick");
+        Play.Do("send " + Main + "TG_Korea OnClick");
         Assert.Equal(Localization.Get("languagechange"), AndroidDialog.Open.title);
         Play.Do("answer no");
-        Assert.True(Find(Option + "TG_English").GetComponent<UIToggle>().value);
-        Assert.False(Find(Option + "TG_Korea").GetComponent<UIToggle>().value);
+        Assert.True(Find(Main + "TG_English").GetComponent<UIToggle>().value);
+        Assert.False(Find(Main + "TG_Korea").GetComponent<UIToggle>().value);
 
-        Play.Do("send " + Option + "BT_Tutorial OnClick", "send " + Option + "BT_Save OnClick", "send " + Option + "BT_Restore OnClick", "wait 0.1");
+        Play.Do("send " + Main + "BT_Tutorial OnClick", "send " + Main + "BT_Save OnClick", "send " + Main + "BT_Restore OnClick", "wait 0.1");
         Assert.Equal(Localization.Get("gametuto0"), Text("UI_Popup/Popup_OptionTuto(Clone)/T_Message"));
         Assert.Contains("[Log] [Cloud] save failed: not signed in", PlayerLoop.Log);
         Assert.Equal(Localization.Get("restoresuccess"), AndroidMessage.Last.message);
         Assert.False(Open("Popup_Loading"));
 
-        Play.Do("send " + Option + "TG_Japan OnClick", "answer yes", "wait 0.2");
+        Play.Do("send " + Main + "TG_Japan OnClick", "answer yes", "wait 0.2");
         Assert.Equal("Main", Application.loadedLevelName);
         Assert.Equal("Japanese", Localization.language);
         Assert.Equal("Japanese", PlayerPrefs.GetString("Language"));
         Assert.False(UserData.BGM);
+        // The restart is unpaused: the next game plays its title and talk.
+        Play.Chapter(1);
+        Play.Do("wait 1.6");
+        Assert.True(GameManager.instance.ui_talk.gameObject.activeSelf);
         Play.NoException();
     }
 

@@ -85,14 +85,15 @@ namespace DG.Tweening {
             return Run(() => apply(p));
         }
 
-        // Setter and callbacks run guarded: an exception is logged and kills this tween only.
+        // Setter and callbacks run guarded, as in DOTween's default safe mode: a failure (e.g. the
+        // object driven went with its scene) kills this tween only, with a warning.
         bool Run(Action action) {
             if (action == null) return true;
             try {
                 action();
                 return true;
             } catch (Exception e) {
-                Debug.LogException(e);
+                Debug.LogWarning("DOTween safe mode: a tween was killed after " + e.GetType().Name + ": " + e.Message);
                 killed = true;
                 return false;
             }

@@ -35,8 +35,8 @@ public class UIButton : UIButtonColor {
     [SerializeField] string mNormalSprite;
 
     public bool isEnabled {
-        // As NGUI, a disabled button component is not enabled either.
-        get { return mIsEnabled && enabled; }
+        // As NGUI, a disabled button component, or one whose collider is off, is not enabled either.
+        get { return mIsEnabled && enabled && (GetComponent<Collider>() == null || GetComponent<Collider>().enabled); }
         set { mIsEnabled = value; }
     }
 

@@ -3,8 +3,8 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Runs a coroutine on a hidden runner behaviour (GameObject "TaskManager", DontDestroyOnLoad, made
-/// on first use and again if destroyed). While paused the wrapper yields null without advancing the
+/// Runs a coroutine on a hidden runner behaviour (GameObject "TaskManager", made on first use and
+/// again once destroyed: it goes with its scene, and its coroutines with it). While paused the wrapper yields null without advancing the
 /// coroutine; Stop ends it for good.
 /// </summary>
 public class Task {
@@ -62,7 +62,6 @@ public class TaskRunner : MonoBehaviour {
         get {
             if (instance == null) {
                 GameObject go = new GameObject("TaskManager");
-                DontDestroyOnLoad(go);
                 instance = go.AddComponent<TaskRunner>();
             }
             return instance;
