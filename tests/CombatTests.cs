@@ -259,6 +259,8 @@ public class CombatTests : IDisposable {
     public void EachSkillTypeDoesItsPart() {
         // Hero 1, Heal: heals, or at full HP gives a shield for five seconds that takes the hits.
         Lane(1, 0);
+        // Its 1% evasion would let the hit below miss the shield now and then.
+        UserData.characterAttribute[1][6] = "0";
         CharacterControl hero = GameManager.instance.character;
         int max = UserData.GetHp();
         hero.currentHp = Lock.Encrypt("10");
@@ -308,8 +310,9 @@ public class CombatTests : IDisposable {
     }
 
     // A player at the top level (no stat pick) who has reached this chapter, on its map.
-    static string Reached(int chapter, int seed = 1) {
+    static string Reached(int chapter, int seed = 1, bool sureCritical = false) {
         Play.Boot();
+        UserData.equipItem.cri = Lock.Encrypt(sureCritical ? "100" : "0");
         UserData.TutoClear = true;
         UserData.UserChapter = chapter;
         UserData.BossEvent = true;
@@ -325,9 +328,7 @@ public class CombatTests : IDisposable {
     [Fact]
     public void APowerStoneOrABossTreasureRaisesTheEquipmentAndOpensTheTreasurePopup() {
         // Chapter 11 stage 1 (every piece critical: the roll is the seed's): a power stone.
-        UserData.equipItem = new UserData.Stat("0");
-        UserData.equipItem.cri = Lock.Encrypt("100");
-        string save = Reached(11, seed: 4);
+        string save = Reached(11, seed: 4, sureCritical: true);
         Play.LastHp();
         Play.Tap(good: true);
         Transform stone = null;
@@ -346,7 +347,6 @@ public class CombatTests : IDisposable {
         Assert.Equal(amount, UserData.equipItem.MinAtk(true));
 
         // Chapter 1's boss on the newest chapter: its treasure (DropItem row 1: min attack +5).
-        UserData.equipItem = new UserData.Stat("0");
         save = Reached(1);
         GameManager.instance.Stage = 5;
         Play.LastHp();

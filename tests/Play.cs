@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -22,7 +25,21 @@ public static class Play {
         return dir;
     }
 
+    // UserData's values as a new process has them: UserData.Load keeps what a save lacks.
+    static readonly List<KeyValuePair<FieldInfo, object>> fresh = new List<KeyValuePair<FieldInfo, object>>();
+
+    [ModuleInitializer]
+    internal static void KeepFreshValues() {
+        foreach (FieldInfo f in typeof(UserData).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            if (!f.IsLiteral && !f.IsInitOnly && (f.FieldType == typeof(string) || f.FieldType.IsValueType))
+                fresh.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+    }
+
     public static void Boot(string saveDir = null) {
+        foreach (KeyValuePair<FieldInfo, object> value in fresh)
+            value.Key.SetValue(null, value.Value);
+        UserData.equipItem = new UserData.Stat("0");
+        UserData.inapplist = new UserData.InAppList();
         // A tutorial left half way (a failed test) would fix every later hit.
         TutoControl.tuto = false;
         Host.Boot(saveDir ?? NewSave());
