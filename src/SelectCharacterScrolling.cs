@@ -10,8 +10,9 @@ public class SelectCharacterScrolling : MonoBehaviour {
 		CharacterPopup characterPopup = CharacterPopup.popup.GetComponent<CharacterPopup>();
 		// The hero just drawn is picked, and the carousel centres on it.
 		characterPopup.select = GachaControl.select;
+		int drawn = UserData.EncToDecInt(GachaControl.select);
 		foreach (CharacterItem item in characterPopup.grid.GetComponentsInChildren<CharacterItem>()) {
-			if (item.index == UserData.EncToDecInt(GachaControl.select))
+			if (item.index == drawn)
 				characterPopup.grid.GetComponent<UICenterOnChild>().CenterOn(item.transform);
 		}
 		// The refresh gives a hero drawn just now its Select button.

@@ -12,12 +12,8 @@ using T = KeyBoardManager.Type;
 /// </summary>
 public class CombatTests : IDisposable {
 
-    // What these jobs change that a new save does not reset (UserData.Load keeps what a save lacks).
+    // What these jobs change outside UserData (Play.Boot resets UserData's values).
     public void Dispose() {
-        UserData.equipItem = new UserData.Stat("0");
-        UserData.userGold = Lock.Encrypt("499");
-        UserData.userBestStage = Lock.Encrypt("0");
-        UserData.InAppAuto = false;
         GameManager.powerSkill = Common.False;
         AndroidInAppPurchaseManager.TestReset();
         Environment.SetEnvironmentVariable("RECEIPT_SERVER_URL", null);

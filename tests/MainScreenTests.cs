@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,15 +16,9 @@ public class MainScreenTests : IDisposable {
         Play.NoException();
     }
 
-    // A new process: the statics these screens change (UserData.Load keeps those a save lacks) and
-    // the billing stand-in's callbacks and purchases begin afresh.
+    // A new process: the statics these screens change outside UserData (Play.Boot resets UserData's)
+    // and the billing stand-in's callbacks and purchases begin afresh.
     static void ResetStatics() {
-        UserData.userGold = Lock.Encrypt("499");
-        UserData.artifact = Lock.Encrypt("0");
-        UserData.equipItem = new UserData.Stat("0");
-        UserData.inapplist = new UserData.InAppList();
-        foreach (string name in new[] { "gachaCount", "inappAuto" })
-            typeof(UserData).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Lock.Encrypt(name == "gachaCount" ? "0" : "False"));
         MainManager.situ = HelpPopup.Situation.None;
         MainManager.ButtonSwitch = true;
         AndroidInAppPurchaseManager.TestReset();

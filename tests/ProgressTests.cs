@@ -16,14 +16,9 @@ public class ProgressTests {
     static bool Open(string popup) { return Find("UI_Popup/" + popup + "(Clone)") != null; }
     static string Show() { return Play.Do("show"); }
 
-    // A new save does not reset what this process holds: what these jobs read starts afresh. The
-    // hero is at the top level, so no stat pick interrupts.
+    // What these jobs read outside UserData starts afresh (Play.Boot resets UserData's). The hero is
+    // at the top level, so no stat pick interrupts.
     static void Boot(int chapter = 1) {
-        UserData.userGold = Lock.Encrypt("499");
-        UserData.artifact = UserData.clearCount = UserData.userBestStage = Lock.Encrypt("0");
-        UserData.bossClear = UserData.abyssBossClear = Common.False;
-        UserData.equipItem = new UserData.Stat("0");
-        UserData.inapplist = new UserData.InAppList();
         MainManager.situ = HelpPopup.Situation.None;
         MainManager.ButtonSwitch = true;
         PopupController.popups.Clear();

@@ -19,12 +19,8 @@ public class RaidTests {
         return GameManager.instance.keyBoards.GetComponentsInChildren<KeyBoardControl>().Count(p => p.type == type && p.hp > 0);
     }
 
-    // Main on a save (a new one when none is given); the raid statics a save may lack start afresh.
+    // Main on a save (a new one when none is given).
     static string Boot(string save = null) {
-        UserData.raidTicket = UserData.raidTicket1 = Lock.Encrypt("3");
-        UserData.raid1Clear = UserData.raid2Clear = Common.False;
-        UserData.raidDragonPiece = Lock.Encrypt("0");
-        UserData.equipItem = new UserData.Stat("0");
         MainManager.situ = HelpPopup.Situation.None;
         AndroidInAppPurchaseManager.TestReset();
         Play.Boot(save);
