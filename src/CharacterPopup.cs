@@ -589,6 +589,7 @@ public class CharacterPopup : MonoBehaviour
         // When anotherCharEvent is set, closing also opens the adventure congratulation popup.
         if (anotherCharEvent)
         {
+            MainManager.situ = HelpPopup.Situation.None;
             GameObject popup = Common.PopupCreate("Popup_Congratulation");
             popup.GetComponent<CongratulationPopup>().Init(CongratulationPopup.Type.Adventure);
         }

@@ -28,8 +28,8 @@ public class HelpPopup : MonoBehaviour {
 
 	public void OnOk() {
 		Situation shown = MainManager.situ;
-		// AnotherCharacterPlay stays until the next drawn hero is chosen (SoloCharacterPopup.OnOk
-		// reads it); any other situation is handled once shown.
+		// AnotherCharacterPlay stays while the hero popup is open (SoloCharacterPopup.OnOk reads it;
+		// CharacterPopup.Close ends it); any other situation is handled once shown.
 		if (shown != Situation.AnotherCharacterPlay)
 			MainManager.situ = Situation.None;
 		Destroy(gameObject);

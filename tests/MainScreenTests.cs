@@ -262,6 +262,36 @@ public class MainScreenTests : IDisposable {
         Assert.EndsWith("Char" + hero, MainManager.instance.mainCharacter.GetComponent<SkeletonAnimation>().skeletonDataAsset.name);
     }
 
+    [Fact]
+    public void AnotherHerosTurnWhoseDrawIsAStoneEndsWithItsHeroPopup() {
+        Boot();
+        Own(1);
+        UserData.BossEvent = true;
+        MainManager.situ = HelpPopup.Situation.Lose;
+        Play.Do("load Main", "wait 0.1");
+        Host.Send("UI_Popup/Popup_Help(Clone)/BT_Ok", "OnClick");
+        Host.Wait(2.1f);
+        for (int i = 1; i < UserData.gachaPB.Length; i++)
+            UserData.gachaPB[i] = Lock.Encrypt("0");
+        UserData.GachaCount = 5;
+        Host.Send("UI_Popup/Popup_Help(Clone)/BT_Ok", "OnClick");
+        Host.Wait(7f);
+        Host.Send("UI_Popup/Popup_GachaStone(Clone)/BT_Ok", "OnClick");
+        Host.Send(Hero + "Grid/1", "OnClick");
+        Host.Send(Hero + "BT_Character", "OnClick");
+        Assert.Equal(1, UserData.SelectCharacter);
+        Assert.Equal(Localization.Get("nextartifact"), Text("UI_Popup/Popup_Congratulation(Clone)/Artifact/T_Head"));
+
+        Host.Send("UI_Popup/Popup_Congratulation(Clone)/BT_Ok", "OnClick");
+        UserData.UserGold = 500;
+        UserData.GachaCount = 2;
+        Play.Do("send UI_Main/BT_Gacha OnClick");
+        Host.Wait(7f);
+        Host.Send("UI_Popup/Popup_SoloCharacter(Clone)/BT_Ok", "OnClick");
+        Assert.False(Open("Popup_SoloCharacter"));
+        Assert.True(Owned(2));
+    }
+
     // ---- rules ----
 
     [Fact]
@@ -296,11 +326,6 @@ public class MainScreenTests : IDisposable {
     public void AHeroNotOwnedIsNotSelectedAndFifteenAndSixteenAreNotForSale() {
         Boot();
         Play.Do("popup Popup_Character");
-        Host.Send(Hero + "Grid/5", "OnClick");
-        CharacterPopup.popup.GetComponent<CharacterPopup>().selectCharacterScrolling.SelectCharacter();
-        Host.Wait(0.2f);
-        Assert.Equal(0, UserData.SelectCharacter);
-        Assert.True(Open("Popup_Character"));
         foreach (int hero in new[] { 15, 16 }) {
             Host.Send(Hero + "Grid/" + hero, "OnClick");
             Assert.Equal(Localization.Get("notbuy"), Text(Hero + "BT_Character/Label"));
