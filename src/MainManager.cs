@@ -33,8 +33,9 @@ public class MainManager : MonoBehaviour {
         if (RaidData.RaidBattle) {
             UserData.DataLoad<string>(ref UserData.selectCharacter, "selectCharacter");
         }
-        // Whatever way a game was left, Main is not a raid and no tutorial is open.
+        // Whatever way a game was left, Main is not a raid (nor its breath) and no tutorial is open.
         RaidData.RaidBattle = false;
+        FireBreathEvent.Ing = FireBreathEvent.FeverTime = false;
         RaidMapControl.SelectRaid = 0;
         TutoControl.tuto = false;
 

@@ -99,11 +99,12 @@ public static class Play {
         Assert.DoesNotContain(PlayerLoop.Log, line => line.StartsWith("[Exception]"));
     }
 
-    /// Runs frames until done, giving the receipt server's thread time to answer.
+    /// Runs frames at the pace of real time until done. The game waits 10 s for the receipt
+    /// server's answer, so this ends with the answer delivered or with the game's giving up.
     public static void Until(Func<bool> done) {
-        for (int i = 0; i < 300 && !done(); i++) {
+        for (float t = 0; t < 10 && !done(); t += Host.Frame) {
             Host.Wait(Host.Frame);
-            Thread.Sleep(5);
+            Thread.Sleep((int)(Host.Frame * 1000));
         }
     }
 

@@ -30,13 +30,19 @@ public class ProgressTests {
         Random.seed = 1;
     }
 
-    // On the stage before the chapter's boss: its clear runs on to the boss.
+    // On the stage before the chapter's boss: its clear runs on to the boss's talk. From chapter 11
+    // the clear may drop a power stone, whose popup waits for the player's tap.
     static void BeforeBoss(int chapter, int userChapter) {
         Boot(userChapter);
         Play.Chapter(chapter);
         Play.Do("wait 1.6", "send GameManager OnSkip", "wait 0.1");
         GameManager.instance.Stage = GameManager.StageType[chapter - 1].Length - 2;
         Kill();
+        for (float t = 0; t < 15 && !GameManager.instance.ui_talk.gameObject.activeSelf; t += Host.Frame) {
+            if (Open("Popup_Treasure"))
+                Play.Do("send UI_Popup/Popup_Treasure(Clone)/BT_Back OnClick");
+            Host.Wait(Host.Frame);
+        }
     }
 
     static void Kill() {
@@ -80,9 +86,13 @@ public class ProgressTests {
 
         Die();
         Assert.Null(Find(Over + "AdContinue/BT_Continue"));
+        // The offer is drawn from the bonuses not owned and the hero pack; the player buys what is shown.
         string item = Lock.Decrypt(GameOverPopup.InAppItem);
-        Assert.Equal(Localization.Get("inapp" + item), Text(Over + "InApp/T_InApp"));
-        Find(Over + "InApp/BT_Buy").SendMessage("OnClick");
+        bool pack = Find(Over + "InApp") == null;
+        Assert.Equal(Localization.Get("inapp" + item), Text(Over + (pack ? "InAppCharacter/T_InAppCharacter" : "InApp/T_InApp")));
+        Find(Over + (pack ? "InAppCharacter/Info/BT_Buy" : "InApp/BT_Buy")).SendMessage("OnClick");
+        // The pack's gold bonus waits for the next paid purchase: none of another test.
+        ShopManager.bonus = Lock.Encrypt("0");
         Assert.True(Open("Popup_Loading"));
         Host.Wait(0.2f);
         Assert.Contains("purchase(" + ShopManager.InAppList[item] + ")", AndroidInAppPurchaseManager.Calls);
@@ -146,7 +156,6 @@ public class ProgressTests {
     [Fact]
     public void ANewChaptersBossTalksDropsItsTreasureAndTheChapterClearLeadsToTheNextChapter() {
         BeforeBoss(4, 4);
-        Play.Do("wait 4");
         Assert.Equal(Localization.Get("bossname4"), Text("UI_Game/T_MonsterName"));
         Assert.Equal(Localization.Get("char0Bossment4").Split('&')[0], Text("UI_Talk/T_Talk"));
         Play.Do("send GameManager OnSkip", "wait 0.5");
@@ -168,7 +177,6 @@ public class ProgressTests {
     [Fact]
     public void AReplayedChaptersBossGivesNoTreasureAndReturnsToTheMap() {
         BeforeBoss(2, 3);
-        Play.Do("wait 4");
         Assert.Equal(Localization.Get("char0Bossment2").Split('&')[0], Text("UI_Talk/T_Talk"));
         Play.Do("send GameManager OnSkip", "wait 0.5");
         Kill();
@@ -185,7 +193,7 @@ public class ProgressTests {
     [Fact]
     public void TheChapterTenBossOnTheNewestChapterGivesAnArtifactAndStrongerMonsters() {
         BeforeBoss(10, 10);
-        Play.Do("wait 4", "send GameManager OnSkip", "wait 0.5");
+        Play.Do("send GameManager OnSkip", "wait 0.5");
         Kill();
         Play.Do("wait 2");
         Assert.Equal(1, UserData.ArtifactCount);
@@ -268,7 +276,6 @@ public class ProgressTests {
         Play.Chapter(20);
         Assert.Equal("LV.211", Text("UI_Game/T_MonsterLevel"));
         BeforeBoss(20, 20);
-        Play.Do("wait 4");
         Assert.Equal(Localization.Get("char0Bossment12").Split('&')[0], Text("UI_Talk/T_Talk"));
         Assert.Equal("LV.300", Text("UI_Game/T_MonsterLevel"));
         Play.Do("send GameManager OnSkip", "wait 0.5");
@@ -381,7 +388,7 @@ public class ProgressTests {
         Assert.Equal(301, UserData.UserBestStage);
 
         BeforeBoss(20, 21);
-        Play.Do("wait 4", "send GameManager OnSkip", "wait 0.5");
+        Play.Do("send GameManager OnSkip", "wait 0.5");
         Kill();
         Play.Do("wait 2");
         Assert.Equal(21, UserData.UserChapter);
@@ -393,7 +400,7 @@ public class ProgressTests {
         BeforeBoss(10, 10);
         UserData.ArtifactCount = 5;
         UserData.ClearCount = 4;
-        Play.Do("wait 4", "send GameManager OnSkip", "wait 0.5");
+        Play.Do("send GameManager OnSkip", "wait 0.5");
         Kill();
         Play.Do("wait 2");
         Assert.Equal(11, UserData.UserChapter);

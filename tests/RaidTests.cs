@@ -265,6 +265,15 @@ public class RaidTests {
         Assert.Equal("Combo", GameManager.instance.monster.spine.AnimationName);
         Play.Do("wait 0.6");
         Assert.Equal(0, Pieces(KeyBoardManager.Type.FireBreath));
+
+        // A raid left mid-breath leaves no breath behind: the Jin boss's lane, which starts with no
+        // chapter start, fills.
+        Play.Do("key Escape", "wait 0.1", "send UI_Popup/Popup_GameOption(Clone)/BT_Quit OnClick", "wait 0.1");
+        UserData.UserChapter = 11;
+        UserData.ArtifactCount = 5;
+        Play.Chapter(11);
+        Play.Do("send UI_Popup/Popup_JinBoss(Clone)/BT_Fight OnClick", "wait 1.6", "send GameManager OnSkip");
+        Play.Tap();
         Play.NoException();
     }
 

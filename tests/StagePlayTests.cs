@@ -288,6 +288,8 @@ public class StagePlayTests {
     [Fact]
     public void ATapOnAHarmfulPieceBlocksItAndKeepsTheCombo() {
         Play.ToLane();
+        // The monster outlives the taps: no clear and no level-up pick stops the lane.
+        GameManager.instance.monster.currentHp = Lock.Encrypt("100000");
         int taps = 1;
         while (Play.Tap() != KeyBoardManager.Type.NagativeBad)
             taps++;
