@@ -676,6 +676,7 @@ public class CharacterControl : MonoBehaviour
         if (currentHpCalc > userHealth)
         {
             HpMax();
+            currentHpCalc = userHealth;
         }
 
         pb_hp.value = (float)(currentHpCalc) / (float)userHealth;

@@ -12,7 +12,7 @@ public class CharacterScrollControl : MonoBehaviour {
 
 	void Refresh (GameObject go, int wrapIndex, int realIndex) {
 		
-		int index = realIndex % UserData.charInfo.Length + start;
+		int index = (realIndex % UserData.charInfo.Length + start) % UserData.charInfo.Length;
 		
 		if (index == UserData.SelectCharacter) {
 			popup.CheckMove(go);

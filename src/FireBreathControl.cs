@@ -15,6 +15,7 @@ public class FireBreathControl : MonoBehaviour {
 
 	public void AttachInfo(string boneName, Vector3 offset){
 		this.boneName = boneName;
+		this.offset = offset;
 	}
 	
 	private void BoneAttach(){

@@ -899,7 +899,7 @@ public class GameManager : MonoBehaviour {
         } else if (type.ToString().Contains("Boss") || type.ToString().Contains("Nagative")) {
             // Dodge roll: a value from 0 to 99.999 is compared with the evasion stat. If the roll
             // reaches the stat or more, the hit lands and the combo resets.
-            System.Random num = new System.Random();
+            System.Random num = KeyBoardControl.dice;
             int critical = num.Next(0, 100000);
             float randNum = critical;
             randNum *= 0.001f;
@@ -970,9 +970,7 @@ public class GameManager : MonoBehaviour {
         }
         Transform keyBoard = KeyBoardSpawn();
         KeyBoardManager.totalPositiveCount++;
-        // A new System.Random is made on every call. Calls made close together may get the same
-        // seed and so the same crit result.
-        System.Random num = new System.Random();
+        System.Random num = KeyBoardControl.dice;
         int critical = num.Next(0, 100000);
         float randNum = critical;
         randNum *= 0.001f;
@@ -1248,7 +1246,7 @@ public class GameManager : MonoBehaviour {
         if (UserData.EnctoDecBool(silent) ) {
             sp_icon.spriteName = "Icon_Silent";
         } else {
-            sp_icon.spriteName = "Icon_Skill";
+            sp_icon.spriteName = comboGageIndex >= 4 ? "Icon_Skill2" : "Icon_Skill";
         }
     }
 

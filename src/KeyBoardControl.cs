@@ -9,6 +9,10 @@ using PathologicalGames;
 /// </summary>
 public class KeyBoardControl : MonoBehaviour {
 
+    // One generator for the game's System.Random rolls: generators made in the same clock tick
+    // would share a seed and so give the same rolls.
+    public static readonly System.Random dice = new System.Random();
+
     private float speed;
     private float accelweight = 0.5f;
     private float accelspeed = 1f;
@@ -86,7 +90,7 @@ public class KeyBoardControl : MonoBehaviour {
             else if (type == KeyBoardManager.Type.Good)
             {
                 // 크리티컬의 판단
-                System.Random r = new System.Random();
+                System.Random r = dice;
 
                 int extraction_val = r.Next(0, 1000);
                 float cri_extraction_val = extraction_val;
@@ -386,7 +390,7 @@ public class KeyBoardControl : MonoBehaviour {
             {
                 transform.localScale = value;
             },
-            Vector3.one * (type.ToString().Contains("Nagative") ? UnityEngine.Random.Range(0.95f, 1.12f) : 1f),
+            Vector3.one * (type.ToString().Contains("Nagative") ? UnityEngine.Random.Range(0.95f, 1.12f) : 1f) * (type == KeyBoardManager.Type.NagativeBossSilent && RaidMapControl.SelectRaid == 1 ? 0.8f : 1f),
             0.2f)
             .SetEase(Ease.OutQuart).OnComplete(() =>
             {
@@ -530,9 +534,7 @@ public class KeyBoardControl : MonoBehaviour {
 
     public static float GetRandomNumber(float minimum, float maximum)
     {
-        // Seeding from the current millisecond gives only 1000 seeds, and calls within the same
-        // millisecond return the same number.
-        System.Random random = new System.Random(DateTime.UtcNow.Millisecond);
+        System.Random random = dice;
         return (float)random.NextDouble() * (maximum - minimum) + minimum;
     }
 }

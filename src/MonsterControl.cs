@@ -408,7 +408,7 @@ public class MonsterControl : MonoBehaviour
         if (MonsterData.stageType == MonsterData.StageType.Boss && MonsterData.Type == "11" && UserData.BossClear == false)
         {
             spine.loop = true;
-            PlayAnimation("Ending");
+            PlayAnimation("Ending", true);
             RaidDeathEffect();
         }
         else

@@ -57,7 +57,7 @@ public class PowerStoneControl : MonoBehaviour
     {
         SoundManager.PlaySFX("GameClear");
         effect.gameObject.SetActive(true);
-        DOTween.To(() => Quaternion.Euler(Vector3.zero), x => effect.transform.rotation = x, new Vector3(0, 0, 360), 3f).SetOptions(false).SetEase(Ease.Linear).Play();
+        DOTween.To(() => Quaternion.Euler(Vector3.zero), x => effect.transform.rotation = x, new Vector3(0, 0, 360), 3f).SetOptions(false).SetEase(Ease.Linear).SetId(effect.gameObject).Play();
         
 
         // The reward is applied when the fly-up tween finishes, not at pickup.

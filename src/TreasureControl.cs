@@ -89,7 +89,7 @@ public class TreasureControl : MonoBehaviour
     {
         effect.gameObject.SetActive(true);
         // SetLoops(-1) spins the glow until the popup removes it.
-        DOTween.To(() => Quaternion.Euler(Vector3.zero), x => effect.transform.rotation = x, new Vector3(0, 0, 360), 3f).SetOptions(false).SetEase(Ease.Linear).SetLoops(-1).Play();
+        DOTween.To(() => Quaternion.Euler(Vector3.zero), x => effect.transform.rotation = x, new Vector3(0, 0, 360), 3f).SetOptions(false).SetEase(Ease.Linear).SetLoops(-1).SetId(effect.gameObject).Play();
 
         Reward();
 

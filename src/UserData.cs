@@ -633,15 +633,16 @@ public class UserData
 		Application.targetFrameRate = 60;
 		DataLoad(ref time, "time");
 		if(time == null){
-			time = Lock.Encrypt(DateTime.Today.ToString());
+			time = Lock.Encrypt(DateTime.Today.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			DataSave(time, "time");
 		}else{
-			if((System.DateTime.Today - System.Convert.ToDateTime(Lock.Decrypt(time))).Days > 0){
+			DateTime last;
+			if(DateTime.TryParse(Lock.Decrypt(time), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out last) && (System.DateTime.Today - last).Days > 0){
 				RaidTicket = 3;
 				RaidTicket1 = 3;
 			}
 		}
-		DataSave(Lock.Encrypt(DateTime.Today.ToString()), "time");
+		DataSave(Lock.Encrypt(DateTime.Today.ToString(System.Globalization.CultureInfo.InvariantCulture)), "time");
 
 		for(int i=0; i<charInfo.Length; i++){
 			charInfo[i] = new CharacterInfo();

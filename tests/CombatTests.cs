@@ -360,8 +360,13 @@ public class CombatTests : IDisposable {
         Assert.Contains("T_Info: " + Localization.Get("equipiteminfo0").Replace("##", "5"), show);
         Assert.Equal(5, UserData.equipItem.MinAtk(true));
         Assert.Contains("T_Gold: " + UserData.UserGold.ToString("N0"), show);
+        Transform glow = UnityEngine.Object.FindObjectOfType<TreasureControl>().effect.transform;
         show = Play.Do("send UI_Popup/Popup_Treasure(Clone)/BT_Back OnClick", "show");
         Assert.Contains("UI_Talk/T_Talk: " + Localization.Get("char0Endment1").Split('&')[0], show);
+        // The closed popup stopped the treasure's spinning glow.
+        Quaternion turn = glow.rotation;
+        Play.Do("wait 0.5");
+        Assert.Equal(turn, glow.rotation);
         Play.NoException();
         Play.Boot(save);
         Assert.Equal(5, UserData.equipItem.MinAtk(true));

@@ -78,6 +78,12 @@ public class MainScreenTests : IDisposable {
         Assert.Equal("Aric", Text(Hero + "SP_Tier/T_Name"));
         Host.Send(Hero + "BT_Back", "OnClick");
         Assert.False(Open("Popup_Character"));
+
+        // With the last hero selected, the cells after its own wrap round to the first heroes.
+        Own(16);
+        UserData.SelectCharacter = 16;
+        Play.Do("popup Popup_Character");
+        Assert.Equal("Aric", Text(Hero + "Grid/1/T_Name"));
     }
 
     [Fact]

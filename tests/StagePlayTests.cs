@@ -37,9 +37,18 @@ public class StagePlayTests {
         Assert.Equal(3, UserData.UserChapter);
         Assert.Equal(0, UserData.RaidTicket);
 
-        UserData.DataSave(Lock.Encrypt(DateTime.Today.AddDays(-1).ToString()), "time");
+        UserData.DataSave(Lock.Encrypt(DateTime.Today.AddDays(-1).ToString(CultureInfo.InvariantCulture)), "time");
         Play.Boot(save);
         Assert.Equal(3, UserData.RaidTicket);
+
+        // A start after the device's language changed still reads the save.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
+        Play.Boot(save);
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        Play.Boot(save);
+        CultureInfo.CurrentCulture = culture;
+        Assert.Contains("UI_Main/T_Gold: 1,234", Play.Do("show"));
         Play.NoException();
     }
 

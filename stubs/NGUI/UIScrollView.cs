@@ -47,7 +47,8 @@ public class UIWrapContent : MonoBehaviour {
     }
 
     // Calls onInitializeItem(child, childIndex, realIndex) for every child; realIndex is the child's
-    // slot along the axis around the start, kept within [minIndex, maxIndex] (equal bounds mean no limit, as NGUI).
+    // slot along the axis around the start. As NGUI's first layout, a child whose wrapped slot is out of
+    // [minIndex, maxIndex] (equal bounds mean no limit) keeps its own slot, even past maxIndex.
     public void WrapContent() {
         if (onInitializeItem == null) return;
         bool horizontal = Horizontal;
@@ -60,7 +61,6 @@ public class UIWrapContent : MonoBehaviour {
                 real -= transform.childCount;
                 t.localPosition = horizontal ? new Vector3(real * itemSize, t.localPosition.y, t.localPosition.z) : new Vector3(t.localPosition.x, -real * itemSize, t.localPosition.z);
             }
-            if (minIndex != maxIndex) real = Mathf.Clamp(real, Mathf.Min(minIndex, maxIndex), Mathf.Max(minIndex, maxIndex));
             onInitializeItem(t.gameObject, i, real);
         }
     }
