@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using DG.Tweening;
 using PathologicalGames;
 using UnityEngine;
@@ -504,11 +505,11 @@ public class CharacterControl : MonoBehaviour
             // Skill damage is rand * (combo+5)^2 * 0.016 * column 1 of the character row. For
             // example, combo 10 gives 225*0.016 = 3.6, so rand 150 with a multiplier of 1 makes
             // 540.
-            damage = Mathf.RoundToInt((rand * (Mathf.Pow(UserData.EncToDecFloat(GameManager.combo)+5, 2) * 0.016f)) * float.Parse(UserData.characterAttribute[UserData.SelectCharacter][1]));
+            damage = Mathf.RoundToInt((rand * (Mathf.Pow(UserData.EncToDecFloat(GameManager.combo)+5, 2) * 0.016f)) * float.Parse(UserData.characterAttribute[UserData.SelectCharacter][1], CultureInfo.InvariantCulture));
             heal = 0;
             if(currentType == SkillType.Heal)
             {
-                heal = Mathf.RoundToInt((rand * (Mathf.Pow(UserData.EncToDecFloat(GameManager.combo)+5, 2) * 0.016f)) * float.Parse(UserData.characterAttribute[UserData.SelectCharacter][1]));
+                heal = Mathf.RoundToInt((rand * (Mathf.Pow(UserData.EncToDecFloat(GameManager.combo)+5, 2) * 0.016f)) * float.Parse(UserData.characterAttribute[UserData.SelectCharacter][1], CultureInfo.InvariantCulture));
                 damage = 0;
             }
             else if (currentType == SkillType.BloodSucking)
@@ -516,7 +517,7 @@ public class CharacterControl : MonoBehaviour
                 // Blood sucking heals 60% of the skill damage and still deals the full damage,
                 // e.g. 540 damage heals 324. The Heal type moves the whole amount to heal and
                 // deals nothing.
-                heal = Mathf.RoundToInt((rand * (Mathf.Pow(UserData.EncToDecFloat(GameManager.combo)+5, 2) * 0.016f)) * float.Parse(UserData.characterAttribute[UserData.SelectCharacter][1])*0.6f);
+                heal = Mathf.RoundToInt((rand * (Mathf.Pow(UserData.EncToDecFloat(GameManager.combo)+5, 2) * 0.016f)) * float.Parse(UserData.characterAttribute[UserData.SelectCharacter][1], CultureInfo.InvariantCulture)*0.6f);
             }
             
             upperHudValue = 1.2f;

@@ -195,6 +195,8 @@ public class GameManager : MonoBehaviour {
         SoundManager.StopMusicImmediately();
         touchEnable = false;
         GameManager.combo = Lock.Encrypt( "0" );
+        slow = 1;
+        silent = Common.False;
         int combo = UserData.EncToDecInt( GameManager.combo );
         t_combo.text = combo + " Combo";
         sp_comboGage.value = 0;
@@ -568,6 +570,7 @@ public class GameManager : MonoBehaviour {
                             // Loops from the end of the array so that at most count blocks are
                             // removed.
                             for (int obj = keyboards.Length - 1; obj >= 0 ; obj--) {
+                                if (keyboards[obj].GetComponent<KeyBoardControl>().type > KeyBoardManager.Type.Good) continue;
                                 keyboards[obj].GetComponent<KeyBoardControl>().Disapeear( true );
                                 KeyBoardManager.keyBoards.Remove(keyboards[obj]);
                                 count--;

@@ -576,13 +576,13 @@ public class GameResultSystem : MonoBehaviour {
     }
     /// <summary>
     /// Counts the gold label up in steps of 100, then 10, then 1, e.g. 235 takes 2+3+5 = 10 steps.
-    /// The label must hold a number with only comma separators.
+    /// The label holds the gold with the device's group separators.
     /// </summary>
     public IEnumerator Increase(int gold)
     {
         int temp = gold;
 
-        int count = int.Parse(GameManager.instance.t_Gold.text.Replace(",", ""));
+        int count = int.Parse(GameManager.instance.t_Gold.text.Replace(",", ""), System.Globalization.NumberStyles.AllowThousands);
 
         int minus = 0;
         yield return new WaitForSeconds(1.5f);

@@ -176,6 +176,7 @@ public class KeyBoardControl : MonoBehaviour {
             else if (type == KeyBoardManager.Type.NagativeHole)
             {
                 holerange.SetActive(true);
+                holerange.GetComponent<HoleRangeControl>().KeyBoard.Clear();
             }
             else if (type == KeyBoardManager.Type.NagativeBossHardShield)
             {

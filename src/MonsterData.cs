@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 public class MonsterData : MonoBehaviour {
     public enum StageType
@@ -178,8 +179,8 @@ public class MonsterData : MonoBehaviour {
         }
 
         #region 2015-05-22 몬스터 스펙 수정
-        float AstR = float.Parse(t[2]);
-        float HstR = float.Parse(t[3]);
+        float AstR = float.Parse(t[2], CultureInfo.InvariantCulture);
+        float HstR = float.Parse(t[3], CultureInfo.InvariantCulture);
 
         // The product of the attack and health multipliers picks a reward tier, e.g. 1.5 * 3 = 4.5
         // gives 1.5.
@@ -222,23 +223,23 @@ public class MonsterData : MonoBehaviour {
         if (Level < 120)
         {
             // For example, base 100 with AstR 1.2 after two clears gives (120 + 70) * 1.5 = 285.
-            minAtk = Lock.Encrypt(Mathf.RoundToInt((float.Parse(data[1]) * AstR + 35 * UserData.ClearCount) * clearRate).ToString());
+            minAtk = Lock.Encrypt(Mathf.RoundToInt((float.Parse(data[1], CultureInfo.InvariantCulture) * AstR + 35 * UserData.ClearCount) * clearRate).ToString());
             // maxAtk is minAtk plus the max column, so it is never below minAtk when that column
             // is not negative.
             maxAtk =
                 Lock.Encrypt((
-                    UserData.EncToDecInt(MonsterData.minAtk) + Mathf.RoundToInt((float.Parse(data[2]) * AstR + 35 * UserData.ClearCount) * clearRate)).ToString());
-            Hp = Lock.Encrypt(Mathf.RoundToInt((float.Parse(data[3]) * HstR + 900 * UserData.ClearCount) * clearRate).ToString());
+                    UserData.EncToDecInt(MonsterData.minAtk) + Mathf.RoundToInt((float.Parse(data[2], CultureInfo.InvariantCulture) * AstR + 35 * UserData.ClearCount) * clearRate)).ToString());
+            Hp = Lock.Encrypt(Mathf.RoundToInt((float.Parse(data[3], CultureInfo.InvariantCulture) * HstR + 900 * UserData.ClearCount) * clearRate).ToString());
             maxGold = Lock.Encrypt((int.Parse(data[5]) + UserData.ClearCount * 1).ToString());
 
         }
         else if (Level < 300)
         {
-            minAtk = Lock.Encrypt(Mathf.RoundToInt(float.Parse(data[1]) * AstR).ToString());
+            minAtk = Lock.Encrypt(Mathf.RoundToInt(float.Parse(data[1], CultureInfo.InvariantCulture) * AstR).ToString());
             maxAtk =
                 Lock.Encrypt(Mathf.RoundToInt(
-                    UserData.EncToDecInt(MonsterData.minAtk) + float.Parse(data[2]) * AstR).ToString());
-            Hp = Lock.Encrypt(Mathf.RoundToInt(float.Parse(data[3]) * HstR).ToString());
+                    UserData.EncToDecInt(MonsterData.minAtk) + float.Parse(data[2], CultureInfo.InvariantCulture) * AstR).ToString());
+            Hp = Lock.Encrypt(Mathf.RoundToInt(float.Parse(data[3], CultureInfo.InvariantCulture) * HstR).ToString());
             maxGold = Lock.Encrypt(Mathf.RoundToInt(int.Parse(data[5]) * RdStR * 0.5f).ToString());
             
         }

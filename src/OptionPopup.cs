@@ -166,13 +166,13 @@ public class OptionPopup : MonoBehaviour
 			break;
 		case IOSDialogResult.NO:
 		{
-			// The change was declined. All flags are cleared and the one on at open is switched
-			// back on.
+			// The change was declined. All flags are cleared and the one on at open (none for a
+			// language without a flag) is switched back on.
 			for (int i = 0; i < this.tg_national_flag.Length; i++)
 			{
 				this.tg_national_flag[i].value = false;
 			}
-			this.agoFlag.value = true;
+			if (this.agoFlag != null) this.agoFlag.value = true;
 			break;
 		}
 		}
@@ -195,7 +195,7 @@ public class OptionPopup : MonoBehaviour
 			{
 				this.tg_national_flag[i].value = false;
 			}
-			this.agoFlag.value = true;
+			if (this.agoFlag != null) this.agoFlag.value = true;
 			break;
 		}
 		}

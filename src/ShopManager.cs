@@ -278,7 +278,7 @@ public class ShopManager : MonoBehaviour {
                     minus = 1;
                 }
                 temp -= minus;
-                GameManager.instance.t_Gold.text = (int.Parse(GameManager.instance.t_Gold.text.Replace(",", string.Empty)) + minus).ToString("N0");
+                GameManager.instance.t_Gold.text = (int.Parse(GameManager.instance.t_Gold.text.Replace(",", string.Empty), System.Globalization.NumberStyles.AllowThousands) + minus).ToString("N0");
             } else {
                 SoundManager.StopSFXObject(GameManager.LoopSound);
                 break;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.Linq;
@@ -476,7 +477,7 @@ public class UserData
 	}
 
 	public static int GetMinAtk(int selectchar, int level){
-		return Mathf.FloorToInt((4f + Mathf.Pow(level,1.7f)/5 + (level - 1) * 2) * float.Parse(characterAttribute[selectchar][2]))
+		return Mathf.FloorToInt((4f + Mathf.Pow(level,1.7f)/5 + (level - 1) * 2) * float.Parse(characterAttribute[selectchar][2], CultureInfo.InvariantCulture))
 			+ equipItem.MinAtk(true) + Artifact.Atk() + charInfo[selectchar].overcome.Atk(); 
 	}
 
@@ -493,7 +494,7 @@ public class UserData
 
 	public static int GetMaxAtk(int selectchar, int level){
 		return GetMinAtk(selectchar) +
-			Mathf.RoundToInt((5 + Mathf.Pow(level,1.8f)/4 + (level - 1) * 3) * float.Parse(characterAttribute[selectchar][2])) + equipItem.MaxAtk();
+			Mathf.RoundToInt((5 + Mathf.Pow(level,1.8f)/4 + (level - 1) * 3) * float.Parse(characterAttribute[selectchar][2], CultureInfo.InvariantCulture)) + equipItem.MaxAtk();
 	}
 
 	public static int GetHp(){
@@ -509,9 +510,9 @@ public class UserData
 
 	public static int GetHp(int selectchar, int level){
 		if(level < 2){
-			return Mathf.RoundToInt(100 * float.Parse(characterAttribute[selectchar][3])) + equipItem.Hp(true) + (ArtifactCount > 2 ? 1000 : 0) + charInfo[selectchar].overcome.Hp();
+			return Mathf.RoundToInt(100 * float.Parse(characterAttribute[selectchar][3], CultureInfo.InvariantCulture)) + equipItem.Hp(true) + (ArtifactCount > 2 ? 1000 : 0) + charInfo[selectchar].overcome.Hp();
 		}else{
-			return Mathf.FloorToInt(Mathf.Round((Mathf.Pow(level,1.3f) * 45 + 40) * float.Parse(characterAttribute[selectchar][3]) * 0.1f) * 10) + equipItem.Hp(true) + (ArtifactCount > 2 ? 1000 : 0) + charInfo[selectchar].overcome.Hp();
+			return Mathf.FloorToInt(Mathf.Round((Mathf.Pow(level,1.3f) * 45 + 40) * float.Parse(characterAttribute[selectchar][3], CultureInfo.InvariantCulture) * 0.1f) * 10) + equipItem.Hp(true) + (ArtifactCount > 2 ? 1000 : 0) + charInfo[selectchar].overcome.Hp();
 		}
 			
 	}
@@ -633,16 +634,16 @@ public class UserData
 		Application.targetFrameRate = 60;
 		DataLoad(ref time, "time");
 		if(time == null){
-			time = Lock.Encrypt(DateTime.Today.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			time = Lock.Encrypt(DateTime.Today.ToString(CultureInfo.InvariantCulture));
 			DataSave(time, "time");
 		}else{
 			DateTime last;
-			if(DateTime.TryParse(Lock.Decrypt(time), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out last) && (System.DateTime.Today - last).Days > 0){
+			if(DateTime.TryParse(Lock.Decrypt(time), CultureInfo.InvariantCulture, DateTimeStyles.None, out last) && (System.DateTime.Today - last).Days > 0){
 				RaidTicket = 3;
 				RaidTicket1 = 3;
 			}
 		}
-		DataSave(Lock.Encrypt(DateTime.Today.ToString(System.Globalization.CultureInfo.InvariantCulture)), "time");
+		DataSave(Lock.Encrypt(DateTime.Today.ToString(CultureInfo.InvariantCulture)), "time");
 
 		for(int i=0; i<charInfo.Length; i++){
 			charInfo[i] = new CharacterInfo();
@@ -771,7 +772,7 @@ public class UserData
 	}
 
 	public static float EncToDecFloat(string enc){
-		return float.Parse(Lock.Decrypt(enc));
+		return float.Parse(Lock.Decrypt(enc), CultureInfo.InvariantCulture);
 	}
 	
 	public static string EncPlus(string db, int num){

@@ -182,6 +182,16 @@ public class CombatTests : IDisposable {
         UILabel hit = null;
         WaitFor(() => hit = gm.ui_hudtext.GetComponentsInChildren<UILabel>().FirstOrDefault(l => l.color == new Color(220f / 255f, 0, 1)));
         Assert.InRange(int.Parse(hit.text), 16, 24);
+
+        // Silenced as the game is left: the raid, which starts with no chapter start, is not.
+        Lane(0, 12);
+        Under(T.NagativeBossSilent);
+        Tap();
+        Play.Do("key Escape", "wait 0.1", "send UI_Popup/Popup_GameOption(Clone)/BT_Quit OnClick", "wait 0.1",
+            "send UI_Main/RaidMap OnRaid 1", "send UI_Popup/Popup_Raid(Clone)/BT_Start OnClick", "wait 1.6", "send GameManager OnSkip");
+        WaitFor(() => GameManager.touchEnable);
+        Skill(5);
+        Assert.Equal(0, Combo);
         Play.NoException();
     }
 

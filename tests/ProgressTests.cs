@@ -150,6 +150,12 @@ public class ProgressTests {
         Play.Chapter(1);
         Play.Do("wait 1.6");
         Assert.True(GameManager.instance.ui_talk.gameObject.activeSelf);
+
+        // A device language with no flag: a declined change leaves every flag off, as at open.
+        PlayerPrefs.SetString("Language", "French");
+        Play.Boot(Application.persistentDataPath);
+        Play.Do("popup Popup_Option", "wait 0.1", "send " + Main + "TG_Korea OnClick", "answer no");
+        Assert.False(Find(Main + "TG_Korea").GetComponent<UIToggle>().value);
         Play.NoException();
     }
 

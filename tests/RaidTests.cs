@@ -105,6 +105,10 @@ public class RaidTests {
         Assert.Equal(3, Pieces(KeyBoardManager.Type.FireBreath));
         Assert.Equal(1, Pieces(KeyBoardManager.Type.FireBreathX));
         Assert.Contains(": " + Localization.Get("firebreathinfo").Replace("##", "6"), Play.Do("show"));
+        // The fire piece hit during the breath burns normal pieces only, never a flame.
+        TapOn(KeyBoardManager.Type.NagativeFire);
+        Play.Do("wait 0.6");
+        Assert.Equal(3, Pieces(KeyBoardManager.Type.FireBreath));
         for (int i = 0; i < 3; i++)
             TapOn(KeyBoardManager.Type.FireBreath);
 

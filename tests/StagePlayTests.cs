@@ -41,14 +41,19 @@ public class StagePlayTests {
         Play.Boot(save);
         Assert.Equal(3, UserData.RaidTicket);
 
-        // A start after the device's language changed still reads the save.
+        // A start after the device's language and region changed still reads the save, and the
+        // tables' decimals.
+        int hp = UserData.GetHp(1);
         CultureInfo culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
         Play.Boot(save);
         CultureInfo.CurrentCulture = new CultureInfo("en-US");
         Play.Boot(save);
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        int hpThere = UserData.GetHp(1);
         CultureInfo.CurrentCulture = culture;
-        Assert.Contains("UI_Main/T_Gold: 1,234", Play.Do("show"));
+        Assert.Equal(1234, UserData.UserGold);
+        Assert.Equal(hp, hpThere);
         Play.NoException();
     }
 
@@ -238,10 +243,18 @@ public class StagePlayTests {
     public void ALevelUpOpensTheStatPickAndThePickedStatRisesAndIsSaved() {
         Play.ToLane();
         string save = Application.persistentDataPath;
+        // In a region that groups thousands with a dot, the gold label counts up all the same.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        UserData.UserGold = 5000;
+        MainManager.Refresh();
         int gold = UserData.UserGold;
         Play.LastHp();
         Play.Tap(good: true);
         string show = Play.Do("wait 4.5", "show");
+        string shownGold = UserData.UserGold.ToString("N0");
+        CultureInfo.CurrentCulture = culture;
+        Assert.Contains("UI_Game/T_Gold: " + shownGold, show);
         // The first level-up teaches the pick: min attack, max attack and HP (with a double gain).
         Assert.Contains("BT_MinAtk/Label: " + Localization.Get("minatk") + "\n+2", show);
         Assert.Contains("BT_MaxAtk/Label: " + Localization.Get("maxatk") + "\n+4", show);
