@@ -507,6 +507,18 @@ public class CombatTests : IDisposable {
             }
             Host.Wait(0.5f);
         }
+
+        // A hole that reaches the end untapped, with a piece in its range, comes back from the pool
+        // with an empty range.
+        KeyBoardControl hole = Put(T.NagativeHole, -0.45f);
+        Put(T.Normal, -0.4f);
+        Host.Wait(Host.Frame);
+        Assert.NotEmpty(Range(hole));
+        KeyBoardManager.stop = false;
+        WaitFor(() => !hole.gameObject.activeSelf);
+        for (int i = 0; i < 500 && Put(T.NagativeHole, 2f) != hole; i++) { }
+        Assert.Equal(T.NagativeHole, hole.type);
+        Assert.Empty(Range(hole));
     }
 
     static readonly Dictionary<T, string> Counts = Enum.GetValues(typeof(T)).Cast<T>().Where(t => t != T.FireBreath && t != T.FireBreathX)
