@@ -404,6 +404,8 @@ public class KeyBoardControl : MonoBehaviour {
     /// </summary>
     public void Disapeear(bool touch = true)
     {
+        // A piece already leaving (sorting order 49) is not sent off twice.
+        if (GetComponent<tk2dSprite>().SortingOrder == 49) return;
         // A tapped piece jumps to the bar with smoke; one that reaches the end shrinks where it
         // is.
         if (touch)

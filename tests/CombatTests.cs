@@ -304,6 +304,9 @@ public class CombatTests : IDisposable {
         Host.Wait(0.5f);
         Skill(10);
         Assert.All(Pieces, k => Assert.Equal(k.type > T.Good && k.type < T.NagativeBossHardShield, Dying(k)));
+        // The pieces it pushes past the end were already leaving: each goes back to the pool once.
+        Host.Wait(1.5f);
+        Assert.DoesNotContain(PlayerLoop.Log, l => l.Contains("Despawn of an object it did not spawn"));
 
         // Hero 4, BloodSucking: heals 60% of the damage.
         Lane(4, 0);
