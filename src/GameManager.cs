@@ -533,10 +533,10 @@ public class GameManager : MonoBehaviour {
                     if (type.ToString().Contains("Nagative")) {
                         if ( type == KeyBoardManager.Type.NagativeBoom ) {
                             // Walks backwards because Disapeear may change this range list. Boss
-                            // blocks inside the range are left alone.
+                            // blocks and the breath's fire pieces inside the range are left alone.
                             for ( int Obj = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard.Count - 1; Obj >= 0; Obj-- ) {
                                 GameObject keyboard = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard[Obj];
-                                if (!keyboard.GetComponent<KeyBoardControl>().type.ToString().Contains("Boss")) {
+                                if (!keyboard.GetComponent<KeyBoardControl>().type.ToString().Contains("Boss") && !keyboard.GetComponent<KeyBoardControl>().type.ToString().StartsWith("FireBreath")) {
                                     keyboard.GetComponent<KeyBoardControl>().Disapeear(true);
                                 }
                             }

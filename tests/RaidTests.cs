@@ -263,8 +263,19 @@ public class RaidTests {
         Assert.False(FireBreathEvent.Ing);
         Assert.True(GameManager.touchEnable);
 
-        // The next breath comes after the interval; hitting its X breathes fire at once.
+        // The next breath comes after the interval. A bomb left on the lane, hit on a flame, burns
+        // no flame; hitting the X breathes fire at once.
         Until(() => FireBreathEvent.Ing, 6.5f);
+        KeyBoardManager.stop = true;
+        int spawned = 0;
+        FireBreathEvent.Ing = false;
+        Transform bomb = GameManager.instance.KeyBoardSpawnInit(ref spawned, KeyBoardManager.Type.NagativeBoom);
+        FireBreathEvent.Ing = true;
+        bomb.position = GameManager.instance.keyBoards.GetComponentsInChildren<KeyBoardControl>().First(p => p.type == KeyBoardManager.Type.FireBreath).transform.position;
+        TapOn(KeyBoardManager.Type.NagativeBoom);
+        Play.Do("wait 0.6");
+        Assert.Equal(3, Pieces(KeyBoardManager.Type.FireBreath));
+        KeyBoardManager.stop = false;
         TapOn(KeyBoardManager.Type.FireBreathX);
         Assert.Equal("Combo", GameManager.instance.monster.spine.AnimationName);
         Play.Do("wait 0.6");
