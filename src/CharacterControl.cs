@@ -204,7 +204,7 @@ public class CharacterControl : MonoBehaviour
                 {
                     StartCoroutine(AttackEffect("Skill" + (SpawnNum + 0)));
                     SoundManager.PlaySFX("Skill" + UserData.SelectCharacter+"-1");
-                    HudTextSetting(skillType == SkillType.Heal ? true : false);
+                    HudTextSetting(skillType == SkillType.Heal);
                     // The skill's numbers are shown in two bursts. Indexes 0..hudCount1-1 appear
                     // on Effect_0 and the rest on Effect_1. HudTextSetting is called only here, so
                     // the Effect_1 burst reuses this array.
@@ -245,12 +245,12 @@ public class CharacterControl : MonoBehaviour
                     // The stun lasts combo/5 seconds, capped at 3. Combo 10 gives 2s, and combo 20
                     // or more gives 3s. Skill1 cancels a pending Stun so that an older timer
                     // cannot release the keyboard during a new skill.
-                    var value = combo / 5;
-                    if (value > 3)
+                    var stunTime = combo / 5;
+                    if (stunTime > 3)
                     {
-                        value = 3;
+                        stunTime = 3;
                     }
-                    Invoke("Stun",value);
+                    Invoke("Stun",stunTime);
                 }
                 else
                 {
@@ -259,11 +259,11 @@ public class CharacterControl : MonoBehaviour
                     KeyBoardManager.stop = false;
                 }
 
-                GameObject[] obj = GameObject.FindGameObjectsWithTag("NagativeKeyBoard");
+                GameObject[] nagativeKeyBoards = GameObject.FindGameObjectsWithTag("NagativeKeyBoard");
 
                 if (skillType != SkillType.Stun)
                 {
-                    foreach(var kb in obj)
+                    foreach(var kb in nagativeKeyBoards)
                     {
                         // The knockback is 0.1..0.15 plus 0.03 per combo, counting at most 20
                         // combo. At combo 20 this gives 0.7..0.75.
@@ -273,7 +273,7 @@ public class CharacterControl : MonoBehaviour
 
                 if (skillType == SkillType.Single)
                 {
-                    foreach (var kb in obj)
+                    foreach (var kb in nagativeKeyBoards)
                     {
                         var kbc = kb.GetComponent<KeyBoardControl>();
                         var powerSkill = UserData.EnctoDecBool(GameManager.powerSkill);
@@ -360,13 +360,13 @@ public class CharacterControl : MonoBehaviour
         hudDamageArray[hudDamageArray.Length-1] = damage;
         
     }
-    private IEnumerator HudText(int start, int hudCount,HudTextControl.AttackType type = HudTextControl.AttackType.Skill)
+    private IEnumerator HudText(int start, int end,HudTextControl.AttackType type = HudTextControl.AttackType.Skill)
     {
         // Heal numbers appear over the hero, and all others over the monster, 0.2s apart.
         var pos = type != HudTextControl.AttackType.Heal
             ? GameManager.instance.monster.gameObject.transform.position
             : GameManager.instance.character.gameObject.transform.position;
-        for (int i = start; i< hudCount; i++)
+        for (int i = start; i< end; i++)
         {
             PoolManager.Pools["Effect"].Spawn("HudText").GetComponent<HudTextControl>().Spawn(hudDamageArray[i], pos, type);
 
@@ -402,7 +402,7 @@ public class CharacterControl : MonoBehaviour
             // If the maximum HP rose since agoMaxHP was stored, the gain is added to current HP.
             // For example, 1000 rising to 1200 adds 200. Setting it to 0 stops the gain from being
             // applied twice.
-            var plusHp = (int)(UserData.GetHp() -  agoMaxHP);
+            var plusHp = UserData.GetHp() -  agoMaxHP;
             UserData.EncPlus(ref currentHp,plusHp);
             agoMaxHP = 0;
         }
@@ -425,8 +425,8 @@ public class CharacterControl : MonoBehaviour
 
     IEnumerator AttackEffect(string effectName)
     {
-        var obj = PoolManager.Pools["CharEffect"].Spawn(effectName);
-        PoolManager.Pools["CharEffect"].Despawn(obj, 2f);
+        var effect = PoolManager.Pools["CharEffect"].Spawn(effectName);
+        PoolManager.Pools["CharEffect"].Despawn(effect, 2f);
         yield return null;
     }
 
@@ -546,14 +546,14 @@ public class CharacterControl : MonoBehaviour
         if (damage > 0 && attackType != KeyBoardManager.AttackType.Skill)
         {
             PoolManager.Pools["Effect"].Spawn("HudText").GetComponent<HudTextControl>()
-                .Spawn(damage, GameManager.instance.monster.gameObject.transform.position, (HudTextControl.AttackType)(attackType == KeyBoardManager.AttackType.Normal ? 0 : 1),upperHudValue);
+                .Spawn(damage, GameManager.instance.monster.gameObject.transform.position, attackType == KeyBoardManager.AttackType.Normal ? HudTextControl.AttackType.Normal : HudTextControl.AttackType.Critical,upperHudValue);
 
             if (UserData.inapplist.BloodStealBonus)
             {
                 // Life steal is a quarter of the damage, rounded down by integer division (7 gives
                 // 1). It applies only to normal and critical hits, because skill hits never reach
                 // this block.
-                var hpAmount = (int)(damage/4);
+                var hpAmount = damage/4;
                 currentHp = UserData.EncPlus(currentHp,hpAmount);
                 PoolManager.Pools["Effect"].Spawn("HudText").GetComponent<HudTextControl>()
                     .Spawn(hpAmount, GameManager.instance.character.gameObject.transform.position, HudTextControl.AttackType.Heal);
@@ -651,7 +651,7 @@ public class CharacterControl : MonoBehaviour
     public void HpBarRefresh()
     {
         var currentHpCalc = UserData.EncToDecInt(currentHp);
-        var userHealth = UserData.GetHp();
+        var maxHp = UserData.GetHp();
         if (currentHpCalc <= 0 && !GameManager.instance.ImmortalEnable)
         {
             spine.loop = false;
@@ -674,15 +674,15 @@ public class CharacterControl : MonoBehaviour
             currentHpCalc = 1;
         }
 
-        if (currentHpCalc > userHealth)
+        if (currentHpCalc > maxHp)
         {
             HpMax();
-            currentHpCalc = userHealth;
+            currentHpCalc = maxHp;
         }
 
-        pb_hp.value = (float)(currentHpCalc) / (float)userHealth;
+        pb_hp.value = (float)(currentHpCalc) / (float)maxHp;
         // The shown HP includes the shield, while the bar uses real HP only.
-        t_hp.text = (currentHpCalc + UserData.EncToDecInt(protective)) + " / " + userHealth;
+        t_hp.text = (currentHpCalc + UserData.EncToDecInt(protective)) + " / " + maxHp;
     }
 
     void Stun()
