@@ -198,7 +198,7 @@ public class CharacterPopup : MonoBehaviour
                 case ButtonType.Select:
                     UserData.SelectCharacter = UserData.EncToDecInt(select);
 
-                    Destroy(MainManager.instance.BgEffect as GameObject);
+                    Destroy(MainManager.instance.BgEffect);
 
                     // Chapters above 11 load chapter 11's effect and textures. For example,
                     // chapter 14 loads "BG/Chapter11/Bg0" through "Bg4".
@@ -251,38 +251,38 @@ public class CharacterPopup : MonoBehaviour
                     break;
 
                 case ButtonType.LimitOverCome:
-                    int num = UserData.EncToDecInt(select);
+                    int index = UserData.EncToDecInt(select);
 
                     // Gold is only deducted when the hero can afford it. Otherwise only the
                     // message popup opens.
-                    if (UserData.UserGold >= UserData.charInfo[num].overcome.Price())
+                    if (UserData.UserGold >= UserData.charInfo[index].overcome.Price())
                     {
                         // Adbrix log
-                        int overComeData = UserData.charInfo[num].overcome.TotalOverComeCount();
+                        int totalOverComeCount = UserData.charInfo[index].overcome.TotalOverComeCount();
 
                         // Buckets use the total count read before OverCome() runs, so a hero at 9
                         // is still logged in the 0 ~ 9 bucket on this purchase.
-                        if (overComeData < 10)
+                        if (totalOverComeCount < 10)
                         {
                             IgaworksManager.AdbrixFirst("한계돌파 0 ~ 9");
                             IgaworksManager.AdbrixRetention("한계돌파 0 ~ 9");
                         }
-                        else if (overComeData < 50)
+                        else if (totalOverComeCount < 50)
                         {
                             IgaworksManager.AdbrixFirst("한계돌파 10 ~ 49");
                             IgaworksManager.AdbrixRetention("한계돌파 10 ~ 49");
                         }
-                        else if (overComeData < 100)
+                        else if (totalOverComeCount < 100)
                         {
                             IgaworksManager.AdbrixFirst("한계돌파 50 ~ 99");
                             IgaworksManager.AdbrixRetention("한계돌파 50 ~ 99");
                         }
-                        else if (overComeData < 500)
+                        else if (totalOverComeCount < 500)
                         {
                             IgaworksManager.AdbrixFirst("한계돌파 100 ~ 499");
                             IgaworksManager.AdbrixRetention("한계돌파 100 ~ 499");
                         }
-                        else if (overComeData < 1000)
+                        else if (totalOverComeCount < 1000)
                         {
                             IgaworksManager.AdbrixFirst("한계돌파 500 ~ 999");
                             IgaworksManager.AdbrixRetention("한계돌파 500 ~ 999");
@@ -297,13 +297,13 @@ public class CharacterPopup : MonoBehaviour
                         // sets it back to true. That happens as the count-up starts, not when it
                         // finishes.
                         MainManager.ButtonSwitch = false;
-                        UserData.UserGold -= UserData.charInfo[num].overcome.Price();
+                        UserData.UserGold -= UserData.charInfo[index].overcome.Price();
                         t_gold.GetComponent<UILabel>().text = UserData.UserGold.ToString("N0");
 
                         // The stat reads below treat the counter as already raised: the previous
                         // value is taken at count - 1, and the current one comes from the call
                         // with 0.
-                        string objName = UserData.charInfo[num].overcome.OverCome();
+                        string objName = UserData.charInfo[index].overcome.OverCome();
                         int plus = 0;
                         int agoStat = 0;
 
@@ -316,42 +316,42 @@ public class CharacterPopup : MonoBehaviour
                             // Start value and delta for Common.Increase. For example, a previous
                             // bonus of 40 and a current one of 45 give plus 5, so the label counts
                             // from 40 up to 45.
-                            agoStat = UserData.charInfo[num].overcome.Atk(UserData.EncToDecInt(UserData.charInfo[num].overcome.atk) - 1);
-                            plus = UserData.charInfo[num].overcome.Atk(0) - agoStat;
+                            agoStat = UserData.charInfo[index].overcome.Atk(UserData.EncToDecInt(UserData.charInfo[index].overcome.atk) - 1);
+                            plus = UserData.charInfo[index].overcome.Atk(0) - agoStat;
                             t_overcome.text = Localization.Get("atkovercome");
                             // "##" in the localized text becomes the new attack overcome count.
-                            t_overcome.text = t_overcome.text.Replace("##", Lock.Decrypt(UserData.charInfo[num].overcome.atk));
+                            t_overcome.text = t_overcome.text.Replace("##", Lock.Decrypt(UserData.charInfo[index].overcome.atk));
                         }
                         else if (objName == "SP_Hp")
                         {
-                            agoStat = UserData.charInfo[num].overcome.Hp(UserData.EncToDecInt(UserData.charInfo[num].overcome.hp) - 1);
-                            plus = UserData.charInfo[num].overcome.Hp(0) - agoStat;
+                            agoStat = UserData.charInfo[index].overcome.Hp(UserData.EncToDecInt(UserData.charInfo[index].overcome.hp) - 1);
+                            plus = UserData.charInfo[index].overcome.Hp(0) - agoStat;
                             t_overcome.text = Localization.Get("hpovercome");
-                            t_overcome.text = t_overcome.text.Replace("##", Lock.Decrypt(UserData.charInfo[num].overcome.hp));
+                            t_overcome.text = t_overcome.text.Replace("##", Lock.Decrypt(UserData.charInfo[index].overcome.hp));
 
                         }
                         else if (objName == "SP_Cri")
                         {
-                            agoStat = UserData.charInfo[num].overcome.Cri(UserData.EncToDecInt(UserData.charInfo[num].overcome.cri) - 1);
-                            plus = UserData.charInfo[num].overcome.Cri(0) - agoStat;
+                            agoStat = UserData.charInfo[index].overcome.Cri(UserData.EncToDecInt(UserData.charInfo[index].overcome.cri) - 1);
+                            plus = UserData.charInfo[index].overcome.Cri(0) - agoStat;
                             t_overcome.text = Localization.Get("criovercome");
-                            t_overcome.text = t_overcome.text.Replace("##", Lock.Decrypt(UserData.charInfo[num].overcome.cri));
+                            t_overcome.text = t_overcome.text.Replace("##", Lock.Decrypt(UserData.charInfo[index].overcome.cri));
 
                         }
                         else if (objName == "SP_Cp")
                         {
-                            agoStat = UserData.charInfo[num].overcome.Cp(UserData.EncToDecInt(UserData.charInfo[num].overcome.cp) - 1);
-                            plus = UserData.charInfo[num].overcome.Cp(0) - agoStat;
+                            agoStat = UserData.charInfo[index].overcome.Cp(UserData.EncToDecInt(UserData.charInfo[index].overcome.cp) - 1);
+                            plus = UserData.charInfo[index].overcome.Cp(0) - agoStat;
                             t_overcome.text = Localization.Get("cpovercome");
-                            t_overcome.text = t_overcome.text.Replace("##", Lock.Decrypt(UserData.charInfo[num].overcome.cp));
+                            t_overcome.text = t_overcome.text.Replace("##", Lock.Decrypt(UserData.charInfo[index].overcome.cp));
 
                         }
                         else if (objName == "SP_Evs")
                         {
-                            agoStat = UserData.charInfo[num].overcome.Evs(UserData.EncToDecInt(UserData.charInfo[num].overcome.evs) - 1);
-                            plus = UserData.charInfo[num].overcome.Evs(0) - agoStat;
+                            agoStat = UserData.charInfo[index].overcome.Evs(UserData.EncToDecInt(UserData.charInfo[index].overcome.evs) - 1);
+                            plus = UserData.charInfo[index].overcome.Evs(0) - agoStat;
                             t_overcome.text = Localization.Get("evsovercome");
-                            t_overcome.text = t_overcome.text.Replace("##", Lock.Decrypt(UserData.charInfo[num].overcome.evs));
+                            t_overcome.text = t_overcome.text.Replace("##", Lock.Decrypt(UserData.charInfo[index].overcome.evs));
 
                         }
 
@@ -363,7 +363,7 @@ public class CharacterPopup : MonoBehaviour
                         {
                             // Wrap content recycles grid children, so the match is made on
                             // CharacterItem.index and not on child position.
-                            if (num == grid.transform.GetChild(i).GetComponent<CharacterItem>().index)
+                            if (index == grid.transform.GetChild(i).GetComponent<CharacterItem>().index)
                             {
                                 Common.Create("Effects/GachaEffect", new Vector3(0, -0.51f, 0f)).transform.parent = grid.transform.GetChild(i);
 
@@ -444,22 +444,22 @@ public class CharacterPopup : MonoBehaviour
 
     public void CharacterInfoSetting()
     {
-        int num = UserData.EncToDecInt(select);
+        int index = UserData.EncToDecInt(select);
 
-        if (num == 15)
-            t_name.text = Localization.Get("charname" + num + "J");
+        if (index == 15)
+            t_name.text = Localization.Get("charname" + index + "J");
         else
-            t_name.text = Localization.Get("charname" + num);
+            t_name.text = Localization.Get("charname" + index);
 
         // Column 8 holds the tier sprite name, and an empty value falls back to "tier1".
         // ButtonRefresh also uses the same column as a localization key for the buy label.
-        t_name.parent.GetComponent<UISprite>().spriteName = (UserData.characterAttribute[num][8] == string.Empty ? "tier1"
-                                                            : UserData.characterAttribute[num][8]);
+        t_name.parent.GetComponent<UISprite>().spriteName = (UserData.characterAttribute[index][8] == string.Empty ? "tier1"
+                                                            : UserData.characterAttribute[index][8]);
 
-        if (UserData.EnctoDecBool(UserData.charInfo[num].own))
+        if (UserData.EnctoDecBool(UserData.charInfo[index].own))
         {
             // The level is the first element of the returned array.
-            t_level.text = "LV." + UserData.UserLevelExpDemandExp(num)[0];
+            t_level.text = "LV." + UserData.UserLevelExpDemandExp(index)[0];
 
             t_dmg.color = Color.white;
             t_hp.color = Color.white;
@@ -467,16 +467,16 @@ public class CharacterPopup : MonoBehaviour
             t_cp.color = Color.white;
             t_evs.color = Color.white;
 
-            t_dmg.text = UserData.GetMinAtk(num) + " - " + UserData.GetMaxAtk(num) + " [00ff00](+" + 
-                         (UserData.equipItem.MinAtk(true) + Artifact.Atk() + UserData.charInfo[num].overcome.Atk(0)) + ")[-]";
-            t_hp.text = UserData.GetHp(num) + " [00ff00](+" + 
-                         (UserData.equipItem.Hp(true) + Artifact.Hp() + UserData.charInfo[num].overcome.Hp(0)) + ")[-]";
-            t_cri.text = UserData.GetCri(num) + "% [00ff00](+" + 
-                         (UserData.equipItem.Cri(true) + Artifact.Cri() + UserData.charInfo[num].overcome.Cri(0)) + ")[-]";
-            t_cp.text = UserData.GetCp(num) + "% [00ff00](+" + 
-                         (UserData.equipItem.Cp(true) + Artifact.Cp() + UserData.charInfo[num].overcome.Cp(0)) + ")[-]";
-            t_evs.text = UserData.GetEvs(num) + "% [00ff00](+" + 
-                         (UserData.equipItem.Evs(true) + Artifact.Evs() + UserData.charInfo[num].overcome.Evs(0)) + ")[-]";
+            t_dmg.text = UserData.GetMinAtk(index) + " - " + UserData.GetMaxAtk(index) + " [00ff00](+" + 
+                         (UserData.equipItem.MinAtk(true) + Artifact.Atk() + UserData.charInfo[index].overcome.Atk(0)) + ")[-]";
+            t_hp.text = UserData.GetHp(index) + " [00ff00](+" + 
+                         (UserData.equipItem.Hp(true) + Artifact.Hp() + UserData.charInfo[index].overcome.Hp(0)) + ")[-]";
+            t_cri.text = UserData.GetCri(index) + "% [00ff00](+" + 
+                         (UserData.equipItem.Cri(true) + Artifact.Cri() + UserData.charInfo[index].overcome.Cri(0)) + ")[-]";
+            t_cp.text = UserData.GetCp(index) + "% [00ff00](+" + 
+                         (UserData.equipItem.Cp(true) + Artifact.Cp() + UserData.charInfo[index].overcome.Cp(0)) + ")[-]";
+            t_evs.text = UserData.GetEvs(index) + "% [00ff00](+" + 
+                         (UserData.equipItem.Evs(true) + Artifact.Evs() + UserData.charInfo[index].overcome.Evs(0)) + ")[-]";
 
             // Priority order: overcome mode first, then the abyss rest state, then Selected or
             // Select.
@@ -485,22 +485,22 @@ public class CharacterPopup : MonoBehaviour
                 type = ButtonType.LimitOverCome;
                 OverComeCount();
             }
-            else if (anotherCharEvent && !Artifact.JinBoos() && UserData.EnctoDecBool(UserData.charInfo[num].bossEvent))
+            else if (anotherCharEvent && !Artifact.JinBoos() && UserData.EnctoDecBool(UserData.charInfo[index].bossEvent))
             {
                 type = ButtonType.AbyssRest;
             }
-            else if (num == UserData.SelectCharacter)
+            else if (index == UserData.SelectCharacter)
             {
                 type = ButtonType.Selected;
             }
-            else if (num != UserData.SelectCharacter)
+            else if (index != UserData.SelectCharacter)
             {
                 type = ButtonType.Select;
             }
 
             sp_lock.SetActive(false);
 
-            string chapter = Lock.Decrypt(UserData.charInfo[num].chapter);
+            string chapter = Lock.Decrypt(UserData.charInfo[index].chapter);
             // Chapters above 11 are shown as 11. For example, "14" becomes "11", and that string
             // serves as both the label and the sprite name. int.Parse throws if the decrypted text
             // is not numeric.
@@ -511,10 +511,10 @@ public class CharacterPopup : MonoBehaviour
 
             sp_chapter.SetActive(true);
 
-            if (Localization.Exists("specialtalent" + num))
+            if (Localization.Exists("specialtalent" + index))
             {
                 t_info.SetActive(true);
-                t_info.GetComponent<UILabel>().text = Localization.Get("specialtalent" + num);
+                t_info.GetComponent<UILabel>().text = Localization.Get("specialtalent" + index);
             }
             else
             {
@@ -526,23 +526,23 @@ public class CharacterPopup : MonoBehaviour
             // Locked heroes are previewed at level 300.
             t_level.text = "LV.300";
 
-            t_dmg.text = UserData.GetMinAtk(num, 300) + " - " + UserData.GetMaxAtk(num, 300) + " [00ff00](+" + 
+            t_dmg.text = UserData.GetMinAtk(index, 300) + " - " + UserData.GetMaxAtk(index, 300) + " [00ff00](+" + 
                          (UserData.equipItem.MinAtk(true) + Artifact.Atk()) + ")[-]";
-            t_hp.text = UserData.GetHp(num, 300) + " [00ff00](+" + 
-                         (UserData.equipItem.Hp(true) + Artifact.Hp() + UserData.charInfo[num].overcome.Hp(0)) + ")[-]";
-            t_cri.text = UserData.GetCri(num, 1) + "% " + " [00ff00](+" + 
-                         (UserData.equipItem.Cri(true) + Artifact.Cri() + UserData.charInfo[num].overcome.Cri(0)) + ")[-]";
-            t_cp.text = UserData.GetCp(num, 1) + "% " + " [00ff00](+" + 
-                         (UserData.equipItem.Cp(true) + Artifact.Cp() + UserData.charInfo[num].overcome.Cp(0)) + ")[-]";
-            t_evs.text = UserData.GetEvs(num, 1) + "% " + " [00ff00](+" + 
-                         (UserData.equipItem.Evs(true) + Artifact.Evs() + UserData.charInfo[num].overcome.Evs(0)) + ")[-]";
+            t_hp.text = UserData.GetHp(index, 300) + " [00ff00](+" + 
+                         (UserData.equipItem.Hp(true) + Artifact.Hp() + UserData.charInfo[index].overcome.Hp(0)) + ")[-]";
+            t_cri.text = UserData.GetCri(index, 1) + "% " + " [00ff00](+" + 
+                         (UserData.equipItem.Cri(true) + Artifact.Cri() + UserData.charInfo[index].overcome.Cri(0)) + ")[-]";
+            t_cp.text = UserData.GetCp(index, 1) + "% " + " [00ff00](+" + 
+                         (UserData.equipItem.Cp(true) + Artifact.Cp() + UserData.charInfo[index].overcome.Cp(0)) + ")[-]";
+            t_evs.text = UserData.GetEvs(index, 1) + "% " + " [00ff00](+" + 
+                         (UserData.equipItem.Evs(true) + Artifact.Evs() + UserData.charInfo[index].overcome.Evs(0)) + ")[-]";
 
             if (overComeMode)
             {
                 type = ButtonType.NotOverCome;
                 OverComeCount();
             }
-            else if (num != 15 && num != 16)
+            else if (index != 15 && index != 16)
             {
                 type = ButtonType.Buy;
             }
@@ -560,10 +560,10 @@ public class CharacterPopup : MonoBehaviour
                 t_info.SetActive(true);
         }
 
-        if (num != 15)
-            t_combo.text = Localization.Get("characterskillname" + num);
+        if (index != 15)
+            t_combo.text = Localization.Get("characterskillname" + index);
         else
-            t_combo.text = Localization.Get("characterskillname" + num + "J");
+            t_combo.text = Localization.Get("characterskillname" + index + "J");
 
         ButtonRefresh();
     }
@@ -599,22 +599,22 @@ public class CharacterPopup : MonoBehaviour
 
     void OverComeCount()
     {
-        int num = UserData.EncToDecInt(select);
+        int index = UserData.EncToDecInt(select);
 
         for (int i = 0; i < grid.transform.childCount; i++)
         {
-            if (num == grid.transform.GetChild(i).GetComponent<CharacterItem>().index)
+            if (index == grid.transform.GetChild(i).GetComponent<CharacterItem>().index)
             {
                 // "N0" adds thousands separators, so 1234 becomes "+1,234".
-                grid.transform.GetChild(i).GetComponent<CharacterItem>().t_overcome.text = "+" + UserData.charInfo[num].overcome.TotalOverComeCount().ToString("N0");
+                grid.transform.GetChild(i).GetComponent<CharacterItem>().t_overcome.text = "+" + UserData.charInfo[index].overcome.TotalOverComeCount().ToString("N0");
             }
         }
 
-        t_dmggovercom.text = "+" + Lock.Decrypt(UserData.charInfo[num].overcome.atk);
-        t_hpgovercom.text = "+" + Lock.Decrypt(UserData.charInfo[num].overcome.hp);
-        t_crigovercom.text = "+" + Lock.Decrypt(UserData.charInfo[num].overcome.cri);
-        t_cpgovercom.text = "+" + Lock.Decrypt(UserData.charInfo[num].overcome.cp);
-        t_evsgovercom.text = "+" + Lock.Decrypt(UserData.charInfo[num].overcome.evs);
+        t_dmggovercom.text = "+" + Lock.Decrypt(UserData.charInfo[index].overcome.atk);
+        t_hpgovercom.text = "+" + Lock.Decrypt(UserData.charInfo[index].overcome.hp);
+        t_crigovercom.text = "+" + Lock.Decrypt(UserData.charInfo[index].overcome.cri);
+        t_cpgovercom.text = "+" + Lock.Decrypt(UserData.charInfo[index].overcome.cp);
+        t_evsgovercom.text = "+" + Lock.Decrypt(UserData.charInfo[index].overcome.evs);
     }
 
     /// <summary>
