@@ -182,8 +182,8 @@ public class GameResultSystem : MonoBehaviour {
     }
     IEnumerator PositiveKeyBoardDestroy()
     {
-        GameObject[] nagativeKeyBoard = GameObject.FindGameObjectsWithTag("KeyBoard");
-        foreach (GameObject obj in nagativeKeyBoard)
+        GameObject[] positiveKeyBoards = GameObject.FindGameObjectsWithTag("KeyBoard");
+        foreach (GameObject obj in positiveKeyBoards)
         {
             obj.GetComponent<KeyBoardControl>().Disapeear(false);
         }
@@ -280,10 +280,10 @@ public class GameResultSystem : MonoBehaviour {
         {
             // Normal stages roll 0-99. Chapters 1-10 split evenly between potion and gold, later
             // chapters give 40% potion, 40% gold and 20% power stone.
-            int RD = UnityEngine.Random.Range(0, 100);
+            int roll = UnityEngine.Random.Range(0, 100);
             if (selectchapter < 11)
             {
-                if (RD < 50)
+                if (roll < 50)
                 {
                     Potion(getGold);
                 }
@@ -294,11 +294,11 @@ public class GameResultSystem : MonoBehaviour {
             }
             else
             {
-                if (RD < 40)
+                if (roll < 40)
                 {
                     Potion(getGold);
                 }
-                else if (RD < 80)
+                else if (roll < 80)
                 {
                     Gold(getGold);
                 }
@@ -365,37 +365,36 @@ public class GameResultSystem : MonoBehaviour {
     void Treasure()
     {
         treasure = PathologicalGames.PoolManager.Pools["Effect"].Spawn("Treasure", GameManager.instance.monster.transform.position, Quaternion.identity);
-        TreasureControl trea = treasure.GetComponent<TreasureControl>();
+        TreasureControl treasureControl = treasure.GetComponent<TreasureControl>();
         // Boss Type is a 1-based string index into DropItem. A non-numeric Type makes int.Parse
         // throw.
         int item = (int.Parse(MonsterData.Type) - 1);
-        string stat = MonsterData.DropItem[item][2];
-        trea.CurrentChapter = selectchapter;
-        trea.Item = item.ToString();
-        trea.Stat = stat;
-        trea.Amount = MonsterData.DropItem[item][3];
+        treasureControl.CurrentChapter = selectchapter;
+        treasureControl.Item = item.ToString();
+        treasureControl.Stat = MonsterData.DropItem[item][2];
+        treasureControl.Amount = MonsterData.DropItem[item][3];
         treasure.GetComponent<tk2dSprite>().SetSprite(MonsterData.DropItem[item][1]);
     }
     void PowerStone()
     {
         // Power stone amount: 40% give 2, 40% give 3, 20% give 5.
-        int RD = UnityEngine.Random.Range(0, 100);
-        int random = 2;
-        if (RD < 40)
+        int roll = UnityEngine.Random.Range(0, 100);
+        int amount = 2;
+        if (roll < 40)
         {
-            random = 2;
+            amount = 2;
         }
-        else if (RD < 80)
+        else if (roll < 80)
         {
-            random = 3;
+            amount = 3;
         }
         else
         {
-            random = 5;
+            amount = 5;
         }
 
         treasure = PathologicalGames.PoolManager.Pools["Effect"].Spawn("PowerStone", GameManager.instance.monster.transform.position, Quaternion.identity);
-        treasure.GetComponent<PowerStoneControl>().Amount = random.ToString();
+        treasure.GetComponent<PowerStoneControl>().Amount = amount.ToString();
         treasure.GetComponent<PowerStoneControl>().CurrentChapter = selectchapter;
     }
     void DragonPiece()
@@ -580,33 +579,33 @@ public class GameResultSystem : MonoBehaviour {
     /// </summary>
     public IEnumerator Increase(int gold)
     {
-        int temp = gold;
+        int remaining = gold;
 
-        int count = int.Parse(GameManager.instance.t_Gold.text.Replace(",", ""), System.Globalization.NumberStyles.AllowThousands);
+        int shownGold = int.Parse(GameManager.instance.t_Gold.text.Replace(",", ""), System.Globalization.NumberStyles.AllowThousands);
 
-        int minus = 0;
+        int step = 0;
         yield return new WaitForSeconds(1.5f);
         SoundManager.PlaySFXLoop(GameManager.LoopSound, "GoldIncrease", true);
         while (true)
         {
-            if (temp > 0)
+            if (remaining > 0)
             {
-                if (temp >= 100)
+                if (remaining >= 100)
                 {
-                    minus = 100;
+                    step = 100;
                 }
-                else if (temp >= 10)
+                else if (remaining >= 10)
                 {
-                    minus = 10;
+                    step = 10;
                 }
-                else if (temp > 0)
+                else if (remaining > 0)
                 {
-                    minus = 1;
+                    step = 1;
                 }
 
-                temp = temp - minus;
+                remaining = remaining - step;
 
-                GameManager.instance.t_Gold.text = (count += minus).ToString("N0");
+                GameManager.instance.t_Gold.text = (shownGold += step).ToString("N0");
                 yield return new WaitForSeconds(0.05f);
             }
             else
