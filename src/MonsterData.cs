@@ -62,7 +62,7 @@ public class MonsterData : MonoBehaviour {
         int ChapterNumber = GameManager.SelectChapter;
         int StageNumber = GameManager.instance.Stage;
 
-        int Level;
+        int level;
 
         if (ChapterNumber < 21)
         {
@@ -70,9 +70,9 @@ public class MonsterData : MonoBehaviour {
             Type = GameManager.StageType[ChapterNumber - 1][StageNumber];
 
             if (ChapterNumber < 11)
-                Level = int.Parse(GameManager.StageDB[ChapterNumber - 1][StageNumber]);
+                level = int.Parse(GameManager.StageDB[ChapterNumber - 1][StageNumber]);
             else
-                Level = 120 + (ChapterNumber - 11) * 10 + StageNumber;
+                level = 120 + (ChapterNumber - 11) * 10 + StageNumber;
             // 스톰블루스 보스 11챕터 1스테이지.
             if (ChapterNumber == 11 && StageNumber == 1 && !UserData.BossClear && !UserData.BossEvent
                         && !Artifact.JinBoos())
@@ -80,14 +80,14 @@ public class MonsterData : MonoBehaviour {
                 GameManager.instance.talkSituation = GameEnum.Talk.JinBossNotFight;
                 UserData.BossEvent = true;
                 Type = "b11";
-                Level = 200;
+                level = 200;
             }
             else if (!UserData.BossClear && Artifact.JinBoos() && ChapterNumber >= 11 && StageNumber == 1
                      && JinBossPopup.Fight != JinBossPopup.Status.NotFight)
             {
                 GameManager.instance.talkSituation = GameEnum.Talk.JinBossFight;
                 Type = "b11";
-                Level = 200;
+                level = 200;
             }
         }
         else
@@ -97,11 +97,11 @@ public class MonsterData : MonoBehaviour {
             //몬스터 레벨 = 플레이어의 깊은 심연 최고 스테이지 번호 + 1
 
             if (UserData.UserBestStage < 300)
-                Level = 301;
+                level = 301;
             else
             {
-                if (MapControl.beginDeepAbyss) Level = 300 + GameManager.instance.Stage;
-                else Level = UserData.UserBestStage + 1;
+                if (MapControl.beginDeepAbyss) level = 300 + GameManager.instance.Stage;
+                else level = UserData.UserBestStage + 1;
             }
         }
 
@@ -109,12 +109,12 @@ public class MonsterData : MonoBehaviour {
         if (GameManager.instance.GetComponent<TestMode>().enabled)
         {
             GameManager.instance.GetComponent<TestMode>().MonsterInit();
-            Level = UserData.EncToDecInt(MonsterData.Level);
+            level = UserData.EncToDecInt(MonsterData.Level);
         }
 
         // Rows stop at level 300, so higher levels reuse row 300, and their stats come from the
         // formulas below.
-        string[] data = DB[(Level > 300 ? 300 : Level) - 1];
+        string[] levelRow = DB[(level > 300 ? 300 : level) - 1];
 
         ouch = "Ouch";
         block = "Block";
@@ -123,7 +123,7 @@ public class MonsterData : MonoBehaviour {
         hitSoundTrack = 1;
         dieSoundTrack = 1;
 
-        string[] t;
+        string[] typeRow;
 
         if (Type.Contains("b"))
         {
@@ -131,10 +131,10 @@ public class MonsterData : MonoBehaviour {
             // After the "b" is removed, Type is the 1-based boss number and is also used to choose
             // the name prefix in MonsterCreate.
             Type = Type.Replace("b", string.Empty);
-            t = BossDB[int.Parse(Type) - 1];
-            if (Type == "12")
+            typeRow = BossDB[int.Parse(Type) - 1];
+            if (Type == GameResultSystem.AbyssBossType)
             {
-                Level = 300;
+                level = 300;
             }
             GameManager.instance.LastStage = true;
             if (ChapterNumber == 1)
@@ -156,31 +156,31 @@ public class MonsterData : MonoBehaviour {
             else if (ChapterNumber < 21)
                 Type = UnityEngine.Random.Range(37, 67).ToString();
             GameManager.instance.LastStage = false;
-            t = TypeDB[int.Parse(Type)];
+            typeRow = TypeDB[int.Parse(Type)];
         }
         else
         {
             stageType = StageType.Normal;
             GameManager.instance.LastStage = false;
-            t = TypeDB[int.Parse(Type)];
+            typeRow = TypeDB[int.Parse(Type)];
         }
 
         // Column 20 is a suffix added to the hit, block and attack sound names.
-        Model = t[19];
+        Model = typeRow[19];
 
-        ouch += t[20];
-        block += t[20];
-        attackSoundTrack += t[20];
+        ouch += typeRow[20];
+        block += typeRow[20];
+        attackSoundTrack += typeRow[20];
 
         if(stageType == StageType.Boss)
         {
-            hitSoundTrack = int.Parse(t[21]);
-            dieSoundTrack = int.Parse(t[22]);
+            hitSoundTrack = int.Parse(typeRow[21]);
+            dieSoundTrack = int.Parse(typeRow[22]);
         }
 
         #region 2015-05-22 몬스터 스펙 수정
-        float AstR = float.Parse(t[2], CultureInfo.InvariantCulture);
-        float HstR = float.Parse(t[3], CultureInfo.InvariantCulture);
+        float AstR = float.Parse(typeRow[2], CultureInfo.InvariantCulture);
+        float HstR = float.Parse(typeRow[3], CultureInfo.InvariantCulture);
 
         // The product of the attack and health multipliers picks a reward tier, e.g. 1.5 * 3 = 4.5
         // gives 1.5.
@@ -200,7 +200,7 @@ public class MonsterData : MonoBehaviour {
 
         float clearRate = 1f;
         // Repeat clears only scale up monsters below level 120.
-        if (Level < 120)
+        if (level < 120)
             switch (UserData.ClearCount)
             {
                 case 1:
@@ -218,57 +218,57 @@ public class MonsterData : MonoBehaviour {
             }
 
         // Set here for every level; levels 300 and up overwrite it from Hp.
-        Exp = Lock.Encrypt("" + Mathf.RoundToInt(UserData.EncToDecInt(data[4]) * RdStR));
+        Exp = Lock.Encrypt("" + Mathf.RoundToInt(UserData.EncToDecInt(levelRow[4]) * RdStR));
 
-        if (Level < 120)
+        if (level < 120)
         {
             // For example, base 100 with AstR 1.2 after two clears gives (120 + 70) * 1.5 = 285.
-            minAtk = Lock.Encrypt(Mathf.RoundToInt((float.Parse(data[1], CultureInfo.InvariantCulture) * AstR + 35 * UserData.ClearCount) * clearRate).ToString());
+            minAtk = Lock.Encrypt(Mathf.RoundToInt((float.Parse(levelRow[1], CultureInfo.InvariantCulture) * AstR + 35 * UserData.ClearCount) * clearRate).ToString());
             // maxAtk is minAtk plus the max column, so it is never below minAtk when that column
             // is not negative.
             maxAtk =
                 Lock.Encrypt((
-                    UserData.EncToDecInt(MonsterData.minAtk) + Mathf.RoundToInt((float.Parse(data[2], CultureInfo.InvariantCulture) * AstR + 35 * UserData.ClearCount) * clearRate)).ToString());
-            Hp = Lock.Encrypt(Mathf.RoundToInt((float.Parse(data[3], CultureInfo.InvariantCulture) * HstR + 900 * UserData.ClearCount) * clearRate).ToString());
-            maxGold = Lock.Encrypt((int.Parse(data[5]) + UserData.ClearCount * 1).ToString());
+                    UserData.EncToDecInt(MonsterData.minAtk) + Mathf.RoundToInt((float.Parse(levelRow[2], CultureInfo.InvariantCulture) * AstR + 35 * UserData.ClearCount) * clearRate)).ToString());
+            Hp = Lock.Encrypt(Mathf.RoundToInt((float.Parse(levelRow[3], CultureInfo.InvariantCulture) * HstR + 900 * UserData.ClearCount) * clearRate).ToString());
+            maxGold = Lock.Encrypt((int.Parse(levelRow[5]) + UserData.ClearCount * 1).ToString());
 
         }
-        else if (Level < 300)
+        else if (level < 300)
         {
-            minAtk = Lock.Encrypt(Mathf.RoundToInt(float.Parse(data[1], CultureInfo.InvariantCulture) * AstR).ToString());
+            minAtk = Lock.Encrypt(Mathf.RoundToInt(float.Parse(levelRow[1], CultureInfo.InvariantCulture) * AstR).ToString());
             maxAtk =
                 Lock.Encrypt(Mathf.RoundToInt(
-                    UserData.EncToDecInt(MonsterData.minAtk) + float.Parse(data[2], CultureInfo.InvariantCulture) * AstR).ToString());
-            Hp = Lock.Encrypt(Mathf.RoundToInt(float.Parse(data[3], CultureInfo.InvariantCulture) * HstR).ToString());
-            maxGold = Lock.Encrypt(Mathf.RoundToInt(int.Parse(data[5]) * RdStR * 0.5f).ToString());
+                    UserData.EncToDecInt(MonsterData.minAtk) + float.Parse(levelRow[2], CultureInfo.InvariantCulture) * AstR).ToString());
+            Hp = Lock.Encrypt(Mathf.RoundToInt(float.Parse(levelRow[3], CultureInfo.InvariantCulture) * HstR).ToString());
+            maxGold = Lock.Encrypt(Mathf.RoundToInt(int.Parse(levelRow[5]) * RdStR * 0.5f).ToString());
             
         }
-        else if (Level < 800)
+        else if (level < 800)
         {
             // For example, level 400 with AstR 1: 400^1.85 / 13 + 399 * 2.5 is about 5090.
-            minAtk = Lock.Encrypt(Mathf.RoundToInt((Mathf.Pow(Level, 1.85f) / 13 + (Level - 1) * 2.5f) * AstR).ToString());
+            minAtk = Lock.Encrypt(Mathf.RoundToInt((Mathf.Pow(level, 1.85f) / 13 + (level - 1) * 2.5f) * AstR).ToString());
             maxAtk = 
                 Lock.Encrypt((UserData.EncToDecInt(minAtk) 
-                + Mathf.RoundToInt((Mathf.Pow(Level, 1.7f) / 7 + (Level - 1) * 2.5f) * AstR)).ToString());
-            Hp = Lock.Encrypt(Mathf.RoundToInt(Mathf.Pow(Level, 1.4f) * 20 * HstR).ToString());
-            maxGold = Lock.Encrypt(Mathf.RoundToInt(int.Parse(data[5]) * RdStR * 0.5f).ToString());
+                + Mathf.RoundToInt((Mathf.Pow(level, 1.7f) / 7 + (level - 1) * 2.5f) * AstR)).ToString());
+            Hp = Lock.Encrypt(Mathf.RoundToInt(Mathf.Pow(level, 1.4f) * 20 * HstR).ToString());
+            maxGold = Lock.Encrypt(Mathf.RoundToInt(int.Parse(levelRow[5]) * RdStR * 0.5f).ToString());
             // Experience here follows Hp, not the table, e.g. Hp 65000 gives 65000 / 6.5 + 400 =
             // 10400.
             Exp = Lock.Encrypt(string.Empty + Mathf.RoundToInt((UserData.EncToDecInt(Hp) / 6.5f + 400)));
         }
         else
         {
-            minAtk = Lock.Encrypt(Mathf.RoundToInt((Mathf.Pow(Level, 1.85f) / 12 + (Level - 1) * 2.5f) * AstR).ToString());
+            minAtk = Lock.Encrypt(Mathf.RoundToInt((Mathf.Pow(level, 1.85f) / 12 + (level - 1) * 2.5f) * AstR).ToString());
             maxAtk =
                 Lock.Encrypt((UserData.EncToDecInt(minAtk) +
-                              Mathf.RoundToInt((Mathf.Pow(Level, 1.75f) / 7 + (Level - 1) * 2.5f) * AstR)).ToString());
-            Hp = Lock.Encrypt(Mathf.RoundToInt(Mathf.Pow(Level,1.45f)*20 * HstR).ToString());
-            maxGold = Lock.Encrypt(Mathf.RoundToInt(int.Parse(data[5]) * RdStR * 0.5f).ToString());
+                              Mathf.RoundToInt((Mathf.Pow(level, 1.75f) / 7 + (level - 1) * 2.5f) * AstR)).ToString());
+            Hp = Lock.Encrypt(Mathf.RoundToInt(Mathf.Pow(level,1.45f)*20 * HstR).ToString());
+            maxGold = Lock.Encrypt(Mathf.RoundToInt(int.Parse(levelRow[5]) * RdStR * 0.5f).ToString());
             Exp = Lock.Encrypt(string.Empty + Mathf.RoundToInt((UserData.EncToDecInt(Hp) / 6.5f + 400)));
         }
         #endregion
         // Stored only after the boss branch may have forced the level to 300.
-        MonsterData.Level = Lock.Encrypt("" + Level);
+        MonsterData.Level = Lock.Encrypt("" + level);
 
         // The previous monster is destroyed before spawning, so only one is kept in GameManager.
         if (GameManager.instance.monster)
@@ -287,16 +287,16 @@ public class MonsterData : MonoBehaviour {
             GameManager.instance.monster = (Instantiate(Resources.Load<GameObject>("Monsters/Monster" + Model)) as GameObject).GetComponent<MonsterControl>();
 
         // Timing is read after spawning but comes from the level row, not the type row.
-        Speed = Lock.Encrypt(data[6]);
-        badRegenTime = Lock.Encrypt(data[7]);
-        boomRegenTime = Lock.Encrypt(data[8]);
-        fastRegenTime = Lock.Encrypt(data[9]);
-        shieldRegenTime = Lock.Encrypt(data[10]);
-        scrapRegenTime = Lock.Encrypt(data[11]);
-        holeRegenTime = Lock.Encrypt(data[12]);
-        fastshieldRegenTime = Lock.Encrypt(data[13]);
-        baseTime = Lock.Encrypt(data[14]);
-        modTime = Lock.Encrypt(data[15]);
+        Speed = Lock.Encrypt(levelRow[6]);
+        badRegenTime = Lock.Encrypt(levelRow[7]);
+        boomRegenTime = Lock.Encrypt(levelRow[8]);
+        fastRegenTime = Lock.Encrypt(levelRow[9]);
+        shieldRegenTime = Lock.Encrypt(levelRow[10]);
+        scrapRegenTime = Lock.Encrypt(levelRow[11]);
+        holeRegenTime = Lock.Encrypt(levelRow[12]);
+        fastshieldRegenTime = Lock.Encrypt(levelRow[13]);
+        baseTime = Lock.Encrypt(levelRow[14]);
+        modTime = Lock.Encrypt(levelRow[15]);
         // Repeat clears override the table speed and pin modTime to baseTime.
         if (UserData.ClearCount > 0)
         {
@@ -306,16 +306,16 @@ public class MonsterData : MonoBehaviour {
 
         // From level 350 the enabled flags and stat multipliers come from the deep abyss table
         // instead of columns 4 to 18.
-        if(Level >= 350)
+        if(level >= 350)
         {
-            DeepAbyssSetting(Level);
+            DeepAbyssSetting(level);
         }
         else
         {
             // Columns 4 to 18 give the same 15 flags that DeepAbyssSetting builds.
             for (int i = 4; i < 19; i++)
             {
-                if (t[i] == "1") keyBoardEnableByStage.Add(true);
+                if (typeRow[i] == "1") keyBoardEnableByStage.Add(true);
                 else keyBoardEnableByStage.Add(false);
             }
         }
@@ -330,45 +330,45 @@ public class MonsterData : MonoBehaviour {
     /// </summary>
     private static void DeepAbyssSetting(int monsterLevel)
     {
-        Dictionary<string, string> t = new Dictionary<string, string>();
+        Dictionary<string, string> entry = new Dictionary<string, string>();
 
         if (monsterLevel >= 400)
         {
             // Levels 400 and up use entries 3 to 5, and levels 350 to 399 use 0 to 2. The array
             // holds only three entries, so indexes 3 to 5 rely on it being replaced first.
-            t = DeepAbyssDB[UnityEngine.Random.Range(3, 6)];
+            entry = DeepAbyssDB[UnityEngine.Random.Range(3, 6)];
         }
         else if(monsterLevel >= 350)
         {
-            t = DeepAbyssDB[UnityEngine.Random.Range(0, 3)];
+            entry = DeepAbyssDB[UnityEngine.Random.Range(0, 3)];
         }
 
-        bool[] t2 = new bool[15];
-        for(int i = 0; i < t2.Length; i++)
+        bool[] flags = new bool[15];
+        for(int i = 0; i < flags.Length; i++)
         {
-            t2[i] = false;
+            flags[i] = false;
         }
         // Flag 0 is always on; the remaining flags are drawn at random from the two ranges below.
-        t2[0] = true;
+        flags[0] = true;
 
         // Draws from slots 1 to 6 and 7 to 14, with upper bounds matching Range's exclusive end
         // and the 15-slot array.
-        List<int> NormalList = Common.RandomDraw(1, 7, int.Parse(t["normal"]));
-        List<int> BossList = Common.RandomDraw(7, 15, int.Parse(t["boss"]));
+        List<int> NormalList = Common.RandomDraw(1, 7, int.Parse(entry["normal"]));
+        List<int> BossList = Common.RandomDraw(7, 15, int.Parse(entry["boss"]));
 
         for(int i = 0; i < NormalList.Count; i++)
         {
-            t2[NormalList[i]] = true;
+            flags[NormalList[i]] = true;
         }
 
         for(int i = 0; i < BossList.Count; i++)
         {
-            t2[BossList[i]] = true;
+            flags[BossList[i]] = true;
         }
 
-        for(int i = 0; i < t2.Length; i++)
+        for(int i = 0; i < flags.Length; i++)
         {
-            if (t2[i]) MonsterData.keyBoardEnableByStage.Add(true);
+            if (flags[i]) MonsterData.keyBoardEnableByStage.Add(true);
             else MonsterData.keyBoardEnableByStage.Add(false);
         }
 
@@ -376,9 +376,9 @@ public class MonsterData : MonoBehaviour {
         float maxDmgRate;
         float hpRate;
 
-        baseTime = Lock.Encrypt(t["time"]);
-        modTime = Lock.Encrypt(t["time"]);
-        Speed = Lock.Encrypt(t["speed"]);
+        baseTime = Lock.Encrypt(entry["time"]);
+        modTime = Lock.Encrypt(entry["time"]);
+        Speed = Lock.Encrypt(entry["speed"]);
 
         // A coin flip picks either weaker hits with more health or stronger hits, e.g. level 420
         // gives 0.9 attack and 2.0 health.
