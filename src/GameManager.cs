@@ -159,8 +159,8 @@ public class GameManager : MonoBehaviour {
         PopupController.popupDepth = 0;
         instance = GetComponent<GameManager>();
         gameResultSystem = GetComponent<GameResultSystem>();
-        for (int obj = 0; obj < 5; obj++) {
-            Bg[obj] = GameObject.Find( "BG_" + obj);
+        for (int i = 0; i < 5; i++) {
+            Bg[i] = GameObject.Find( "BG_" + i);
         }
         UserData.LanguageLoad();
         Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Default"), LayerMask.NameToLayer("Reward"));
@@ -200,7 +200,7 @@ public class GameManager : MonoBehaviour {
         int combo = UserData.EncToDecInt( GameManager.combo );
         t_combo.text = combo + " Combo";
         sp_comboGage.value = 0;
-        int selectChapter = GameManager.SelectChapter;
+        int chapter = GameManager.SelectChapter;
         tg_auto.value = UserData.Auto;
 
         immortalEnable = Lock.Encrypt(Artifact.Immortal() + "" );
@@ -209,7 +209,7 @@ public class GameManager : MonoBehaviour {
         bar.transform.position = KeyBoardManager.leftPos;
         
         if ( RaidData.RaidBattle ) {
-            selectChapter = 10;
+            chapter = 10;
             raidData = ( (GameObject)Instantiate( Resources.Load<GameObject>( "RaidData" ) ) ).GetComponent<RaidData>();
             raidData.StageSetting();
         }
@@ -217,9 +217,9 @@ public class GameManager : MonoBehaviour {
             MonsterData.StageSetting();
         }
 
-        MainManager.BgChange( selectChapter );
+        MainManager.BgChange( chapter );
         MainManager.BgMove( false );
-        MainManager.BgEffectCreate( selectChapter );
+        MainManager.BgEffectCreate( chapter );
         Resources.UnloadUnusedAssets();
         if (RaidData.RaidBattle) {
             StartCoroutine( RaidStartAnimation() );
@@ -232,7 +232,7 @@ public class GameManager : MonoBehaviour {
                 StartCoroutine(ChapterAnimation());
             }
         } else if (Stage == 1) {
-            if (MonsterData.Type == "11" && MonsterData.stageType == MonsterData.StageType.Boss && talkSituation != GameEnum.Talk.JinBossNotFight) {
+            if (MonsterData.Type == GameResultSystem.JinBossType && MonsterData.stageType == MonsterData.StageType.Boss && talkSituation != GameEnum.Talk.JinBossNotFight) {
                 Common.PopupCreate("Popup_JinBoss");
             } else {
                 StartCoroutine(ChapterAnimation());
@@ -268,7 +268,6 @@ public class GameManager : MonoBehaviour {
         //몬스터 타입체크
         MonsterData.StageType stageType = MonsterData.stageType;
         string type = MonsterData.Type;
-        GameManager instance = GameManager.instance;
         //시작
         if (reStart) {
             StartCoroutine(KeyboardSetting(reStart));
@@ -277,7 +276,7 @@ public class GameManager : MonoBehaviour {
         else if (stageType != MonsterData.StageType.Boss) {
             StartCoroutine(KeyboardSetting(first));
         }
-        else if (stageType == MonsterData.StageType.Boss && SelectChapter >= 11 && type != "11") {
+        else if (stageType == MonsterData.StageType.Boss && SelectChapter >= 11 && type != GameResultSystem.JinBossType) {
             if (SelectChapter > 20) {
                 StartCoroutine(KeyboardSetting(true));
             }
@@ -295,7 +294,7 @@ public class GameManager : MonoBehaviour {
             }
         }
         //진 보스라면
-        else if (stageType == MonsterData.StageType.Boss && type == "11" && !UserData.EnctoDecBool(UserData.bossClear)) {
+        else if (stageType == MonsterData.StageType.Boss && type == GameResultSystem.JinBossType && !UserData.EnctoDecBool(UserData.bossClear)) {
             if (!Artifact.JinBoos()) {
                 instance.talkSituation = GameEnum.Talk.JinBossNotFight;
             } else {
@@ -303,7 +302,7 @@ public class GameManager : MonoBehaviour {
             }
             instance.Talk();
         }
-        else if (stageType == MonsterData.StageType.Boss && type == "11" && SelectChapter == 11 && UserData.EnctoDecBool(UserData.bossClear)) {
+        else if (stageType == MonsterData.StageType.Boss && type == GameResultSystem.JinBossType && SelectChapter == 11 && UserData.EnctoDecBool(UserData.bossClear)) {
             instance.talkSituation = GameEnum.Talk.Boss;
             instance.Talk();
         }
@@ -422,33 +421,33 @@ public class GameManager : MonoBehaviour {
 
     IEnumerator NormalKeyboardSetting() {
         List<int> keyboardStartArrange = new List<int>();
-        for (int obj = 0; obj < 7; obj++) {
-            if (MonsterData.keyBoardEnableByStage[obj]) {
-                keyboardStartArrange.Add(obj);
+        for (int i = 0; i < 7; i++) {
+            if (MonsterData.keyBoardEnableByStage[i]) {
+                keyboardStartArrange.Add(i);
             }
         }
         if (RaidData.RaidBattle) {
-            // In raids, flags from index 15 upward are mapped to task slots 7 and up (obj - 8).
+            // In raids, flags from index 15 upward are mapped to task slots 7 and up (i - 8).
             // KeyBoardMakeTask has only 10 slots, so index 17 is the highest that maps to a valid
             // slot.
-            for (int obj = 15; obj < MonsterData.keyBoardEnableByStage.Count; obj++) {
-                keyboardStartArrange.Add((obj - 8));
+            for (int i = 15; i < MonsterData.keyBoardEnableByStage.Count; i++) {
+                keyboardStartArrange.Add((i - 8));
             }
         }
         // Shuffles the enabled block types so they start in a random order. It swaps each position
         // with a random index anywhere in the list, not only later ones.
-        for (int obj = 0; obj < keyboardStartArrange.Count; obj++) {
+        for (int i = 0; i < keyboardStartArrange.Count; i++) {
             int temp = 0;
             int rd = UnityEngine.Random.Range(0, keyboardStartArrange.Count);
             temp = keyboardStartArrange[rd];
-            keyboardStartArrange[rd] = keyboardStartArrange[obj];
-            keyboardStartArrange[obj] = temp;
+            keyboardStartArrange[rd] = keyboardStartArrange[i];
+            keyboardStartArrange[i] = temp;
         }
         // The first block type starts after baseTime minus modTime. Each following type starts
         // baseTime seconds after the one before.
         yield return new WaitForSeconds(UserData.EncToDecFloat(MonsterData.baseTime) - UserData.EncToDecFloat(MonsterData.modTime));
-        for (int obj = 0; obj < keyboardStartArrange.Count; obj++) {
-            KeyBoardMakeTask[keyboardStartArrange[obj]].Start();
+        for (int i = 0; i < keyboardStartArrange.Count; i++) {
+            KeyBoardMakeTask[keyboardStartArrange[i]].Start();
             yield return new WaitForSeconds(UserData.EncToDecFloat(MonsterData.baseTime));
         }
 
@@ -534,8 +533,8 @@ public class GameManager : MonoBehaviour {
                         if ( type == KeyBoardManager.Type.NagativeBoom ) {
                             // Walks backwards because Disapeear may change this range list. Boss
                             // blocks and the breath's fire pieces inside the range are left alone.
-                            for ( int Obj = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard.Count - 1; Obj >= 0; Obj-- ) {
-                                GameObject keyboard = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard[Obj];
+                            for ( int i = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard.Count - 1; i >= 0; i-- ) {
+                                GameObject keyboard = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard[i];
                                 if (!keyboard.GetComponent<KeyBoardControl>().type.ToString().Contains("Boss") && !keyboard.GetComponent<KeyBoardControl>().type.ToString().StartsWith("FireBreath")) {
                                     keyboard.GetComponent<KeyBoardControl>().Disapeear(true);
                                 }
@@ -543,14 +542,14 @@ public class GameManager : MonoBehaviour {
 
                             attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard.Clear();
                         } else if (type == KeyBoardManager.Type.NagativeHole) {
-                            for ( int Obj = attackKeyBoard.GetComponentInChildren<HoleRangeControl>().KeyBoard.Count - 1; Obj >= 0; Obj-- ) {
-                                GameObject keyboard = attackKeyBoard.GetComponentInChildren<HoleRangeControl>().KeyBoard[Obj];
+                            for ( int i = attackKeyBoard.GetComponentInChildren<HoleRangeControl>().KeyBoard.Count - 1; i >= 0; i-- ) {
+                                GameObject keyboard = attackKeyBoard.GetComponentInChildren<HoleRangeControl>().KeyBoard[i];
                                 keyboard.GetComponent<KeyBoardControl>().BlackHole( attackKeyBoard.transform.position );
                             }
 
                             attackKeyBoard.GetComponentInChildren<HoleRangeControl>().KeyBoard.Clear();
                         } else if (type == KeyBoardManager.Type.NagativeScrap) {
-                            for (int obj = 0; obj < 2; obj++) {
+                            for (int i = 0; i < 2; i++) {
                                 KeyBoardManager.totalBadCount++;
                                 Transform keyBoard = PathologicalGames.PoolManager.Pools[PoolName].Spawn("KeyBoard");
                                 keyBoard.tag = "NagativeKeyBoard";
@@ -559,7 +558,7 @@ public class GameManager : MonoBehaviour {
                                 keyBoard.transform.position = attackKeyBoard.transform.position;
                                 // The two scrap pieces get different knockbacks, 0.1 and 0.3, so
                                 // they separate instead of sitting on top of each other.
-                                keyBoard.GetComponent<KeyBoardControl>().KnockBack(0.1f + (0.2f * obj));
+                                keyBoard.GetComponent<KeyBoardControl>().KnockBack(0.1f + (0.2f * i));
 
                             }
                         } else if (type == KeyBoardManager.Type.NagativeFire) {
@@ -569,10 +568,10 @@ public class GameManager : MonoBehaviour {
                             GameObject[] keyboards = GameObject.FindGameObjectsWithTag("KeyBoard");
                             // Loops from the end of the array so that at most count blocks are
                             // removed.
-                            for (int obj = keyboards.Length - 1; obj >= 0 ; obj--) {
-                                if (keyboards[obj].GetComponent<KeyBoardControl>().type > KeyBoardManager.Type.Good) continue;
-                                keyboards[obj].GetComponent<KeyBoardControl>().Disapeear( true );
-                                KeyBoardManager.keyBoards.Remove(keyboards[obj]);
+                            for (int i = keyboards.Length - 1; i >= 0 ; i--) {
+                                if (keyboards[i].GetComponent<KeyBoardControl>().type > KeyBoardManager.Type.Good) continue;
+                                keyboards[i].GetComponent<KeyBoardControl>().Disapeear( true );
+                                KeyBoardManager.keyBoards.Remove(keyboards[i]);
                                 count--;
                                 if (count == 0) {
                                     break;
@@ -651,8 +650,8 @@ public class GameManager : MonoBehaviour {
                         attackKeyBoard.GetComponent<KeyBoardControl>().KnockBack(0.15f);
                         DefEvatopm(0, "Defense", "Shield");
                     } else if ( type == KeyBoardManager.Type.NagativeBossVeryBoom ) {
-                        for (int obj = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard.Count - 1; obj >= 0; obj--) {
-                            GameObject keyboard = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard[obj];
+                        for (int i = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard.Count - 1; i >= 0; i--) {
+                            GameObject keyboard = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard[i];
                             if (!keyboard.GetComponent<KeyBoardControl>().type.ToString().Contains("Boss")) {
                                 keyboard.GetComponent<KeyBoardControl>().Disapeear(true);
                             }
@@ -663,8 +662,8 @@ public class GameManager : MonoBehaviour {
                     } else if ( type == KeyBoardManager.Type.NagativeBossSilent ) {
                         PathologicalGames.PoolManager.Pools[PoolName].Spawn( "HudText" ).GetComponent<HudTextControl>().Spawn( -4, instance.bar.transform.position, HudTextControl.AttackType.Condition, 0.8f );
                         Common.Find(bt_skill, "Sprite").GetComponent<UISprite>().spriteName = "Icon_Silent";
-                        for (int obj = 0; obj < skilleff.Length; obj++) {
-                            skilleff[obj].gameObject.SetActive(false);
+                        for (int i = 0; i < skilleff.Length; i++) {
+                            skilleff[i].gameObject.SetActive(false);
                         }
                         silent = Common.True;
                         // Cancelling first makes each new Silent hit restart the full 1-second
@@ -739,7 +738,7 @@ public class GameManager : MonoBehaviour {
 
     public void OnAuto() {
         if (UserData.InAppAuto == false) {
-            GameObject adspop = Common.PopupCreate("Popup_InAppAuto"  );
+            Common.PopupCreate("Popup_InAppAuto"  );
             tg_auto.value = false;
 
             return;
@@ -760,7 +759,7 @@ public class GameManager : MonoBehaviour {
     }
 
     public void OnTalk() {
-        TalkControl ui_Talk = ui_talk.GetComponent<TalkControl>();
+        TalkControl talkControl = ui_talk.GetComponent<TalkControl>();
         SoundManager.PlaySFX( "Button" );
         // Reaching the last line ends the talk instead of moving forward.
         if ( talk.Count == talkCount + 1 ) {
@@ -777,8 +776,8 @@ public class GameManager : MonoBehaviour {
             // In boss talks the lines alternate speakers. Even indexes show the player's name and
             // odd indexes show the boss's name.
             bool isName = talkCount % 2 == 0;
-            ui_Talk.t_name.enabled = isName;
-            ui_Talk.t_bossname.enabled = !isName;
+            talkControl.t_name.enabled = isName;
+            talkControl.t_bossname.enabled = !isName;
 
             if ( talkSituation == GameEnum.Talk.JinBossNotFight ) {
                 if ( talkCount == 1 ) {
@@ -799,7 +798,7 @@ public class GameManager : MonoBehaviour {
             }
         }
 
-        ui_Talk.t_talk.text = talk[talkCount];
+        talkControl.t_talk.text = talk[talkCount];
     }
 
     private void BlackHoleAnimation() {
@@ -828,34 +827,34 @@ public class GameManager : MonoBehaviour {
             chapter = (chapter > 10) ? 11 : chapter;
         }
         
-        TalkControl ui_Talk = ui_talk.GetComponent<TalkControl>();
+        TalkControl talkControl = ui_talk.GetComponent<TalkControl>();
         if (raidData == null) {
-            ui_Talk.t_talk.text = Localization.Get("char" + UserData.SelectCharacter + talkSituation + "ment" + chapter);
+            talkControl.t_talk.text = Localization.Get("char" + UserData.SelectCharacter + talkSituation + "ment" + chapter);
             if (UserData.SelectCharacter == 15 ) {
-                ui_Talk.t_talk.text = Localization.Get("char" + UserData.SelectCharacter + talkSituation + "ment" + chapter + "J" );
+                talkControl.t_talk.text = Localization.Get("char" + UserData.SelectCharacter + talkSituation + "ment" + chapter + "J" );
             }
         } else {
-            ui_Talk.t_talk.text = Localization.Get( talkSituation + "ment" + RaidMapControl.SelectRaid );
+            talkControl.t_talk.text = Localization.Get( talkSituation + "ment" + RaidMapControl.SelectRaid );
         }
         // A localized talk string holds its lines separated by '&'.
-        string[] hehe = ui_Talk.t_talk.text.Split('&');
+        string[] lines = talkControl.t_talk.text.Split('&');
         
-        foreach (string line in hehe) {
+        foreach (string line in lines) {
             talk.Add(line);
         }
-        ui_Talk.t_talk.text = talk[instance.talkCount];
+        talkControl.t_talk.text = talk[instance.talkCount];
         if (UserData.SelectCharacter == 15) {
-            ui_Talk.t_name.text = Localization.Get( "charname" + UserData.SelectCharacter + "J" );
+            talkControl.t_name.text = Localization.Get( "charname" + UserData.SelectCharacter + "J" );
         }
         else {
-            ui_Talk.t_name.text = Localization.Get( "charname" + UserData.SelectCharacter );
+            talkControl.t_name.text = Localization.Get( "charname" + UserData.SelectCharacter );
         }
-        ui_Talk.t_name.enabled = true;
-        ui_Talk.t_bossname.text = Localization.Get( "bossname" + MonsterData.Model );
-        ui_Talk.t_bossname.enabled = false;
+        talkControl.t_name.enabled = true;
+        talkControl.t_bossname.text = Localization.Get( "bossname" + MonsterData.Model );
+        talkControl.t_bossname.enabled = false;
         GameUIOnOff( true );
-        for (int obj = 0; obj < skilleff.Length; obj++) {
-            skilleff[obj].gameObject.SetActive(false);
+        for (int i = 0; i < skilleff.Length; i++) {
+            skilleff[i].gameObject.SetActive(false);
         }
     }
 
@@ -877,9 +876,9 @@ public class GameManager : MonoBehaviour {
                     Common.PopupCreate("Popup_ChapterClear");
                 }
             } else if ( talkSituation == GameEnum.Talk.Boss || talkSituation == GameEnum.Talk.JinBossFight ) {
-                StartCoroutine(KeyboardSetting(Stage == 1? true : false));
+                StartCoroutine(KeyboardSetting(Stage == 1));
             } else if (talkSituation == GameEnum.Talk.RaidStart) {
-                StartCoroutine( KeyboardSetting( Stage == 1 ? true : false ) );
+                StartCoroutine( KeyboardSetting( Stage == 1 ) );
                 raidData.gameObject.AddComponent<FireBreathEvent>().Init();
             } else if (talkSituation == GameEnum.Talk.RaidEnd) {
                 Application.LoadLevel( "Main" );
@@ -902,12 +901,10 @@ public class GameManager : MonoBehaviour {
         } else if (type.ToString().Contains("Boss") || type.ToString().Contains("Nagative")) {
             // Dodge roll: a value from 0 to 99.999 is compared with the evasion stat. If the roll
             // reaches the stat or more, the hit lands and the combo resets.
-            System.Random num = KeyBoardControl.dice;
-            int critical = num.Next(0, 100000);
-            float randNum = critical;
+            float randNum = KeyBoardControl.dice.Next(0, 100000);
             randNum *= 0.001f;
             if (randNum >= UserData.GetEvs()) {
-                instance.monster.Attack(type.ToString().Contains("Boss") ? true : false, false);
+                instance.monster.Attack(type.ToString().Contains("Boss"), false);
                 ComboReset();
             }
             else {
@@ -940,28 +937,28 @@ public class GameManager : MonoBehaviour {
                 if (KeyBoardManager.totalPositiveCount < 3) {
                     // The random bound is drawn again on every pass of the loop, so the number
                     // spawned is not simply uniform between 1 and 3.
-                    for (int obj = 0; obj < UnityEngine.Random.Range(1, 4); obj++) {
+                    for (int i = 0; i < UnityEngine.Random.Range(1, 4); i++) {
                         PositiveKeyBoardTypeDicision();
                     }
                 } else {
-                    for (int obj = 0; obj < UnityEngine.Random.Range(0, 2); obj++) {
+                    for (int i = 0; i < UnityEngine.Random.Range(0, 2); i++) {
                         PositiveKeyBoardTypeDicision();
                     }
                 }
             } else if (type == "nagative") {
                 if (KeyBoardManager.totalPositiveCount < 3) {
-                    for (int obj = 0; obj < UnityEngine.Random.Range(1, 3); obj++) {
+                    for (int i = 0; i < UnityEngine.Random.Range(1, 3); i++) {
                         PositiveKeyBoardTypeDicision();
                     }
                 }
                 else if (KeyBoardManager.totalPositiveCount < 5) {
-                    for (int obj = 0; obj < UnityEngine.Random.Range(1, 2); obj++) {
+                    for (int i = 0; i < UnityEngine.Random.Range(1, 2); i++) {
                         PositiveKeyBoardTypeDicision();
                     }
                 }
             }
         } else {
-            for (int obj = 0; obj < 4; obj++) {
+            for (int i = 0; i < 4; i++) {
                 PositiveKeyBoardTypeDicision();
             }
         }
@@ -973,9 +970,7 @@ public class GameManager : MonoBehaviour {
         }
         Transform keyBoard = KeyBoardSpawn();
         KeyBoardManager.totalPositiveCount++;
-        System.Random num = KeyBoardControl.dice;
-        int critical = num.Next(0, 100000);
-        float randNum = critical;
+        float randNum = KeyBoardControl.dice.Next(0, 100000);
         randNum *= 0.001f;
         // Crit roll: a value from 0 to 99.999 is compared with the crit stat. A roll below it
         // makes a Good block.
@@ -1237,10 +1232,10 @@ public class GameManager : MonoBehaviour {
             }
         }
         else {
-            for ( int Obj = 0; Obj < skilleff.Length; Obj++ ) {
-                skilleff[Obj].gameObject.SetActive(false);
-                if ( weaponEffect[Obj] ) {
-                    weaponEffect[Obj].SetActive(false);
+            for ( int i = 0; i < skilleff.Length; i++ ) {
+                skilleff[i].gameObject.SetActive(false);
+                if ( weaponEffect[i] ) {
+                    weaponEffect[i].SetActive(false);
                 }
             }
             sp_gage.spriteName = gageIcon;
@@ -1318,8 +1313,8 @@ public class GameManager : MonoBehaviour {
         PositiveKeyBoardMakeTask.Pause();
     }
     public void KeyBoardStop() {
-        for (int obj = 0; obj < KeyBoardMakeTask.Length; obj ++) {
-            KeyBoardMakeTask[obj].Stop();
+        for (int i = 0; i < KeyBoardMakeTask.Length; i ++) {
+            KeyBoardMakeTask[i].Stop();
         }
         PositiveKeyBoardMakeTask.Stop();
     }
@@ -1367,8 +1362,8 @@ public class GameManager : MonoBehaviour {
 
     public void GameUIOnOff(bool on) {
         //콤보 앤 게이지 초기화
-        for (int Obj = 0; Obj < skilleff.Length; Obj++) {
-            skilleff[Obj].gameObject.SetActive(false);
+        for (int i = 0; i < skilleff.Length; i++) {
+            skilleff[i].gameObject.SetActive(false);
         }
 
         if (on) {
@@ -1389,12 +1384,12 @@ public class GameManager : MonoBehaviour {
     }
 
     private void HunterPassiveSkill() {
-        int passives = UnityEngine.Random.Range(0, 10000);
-        if (passives < 2000) {
+        int roll = UnityEngine.Random.Range(0, 10000);
+        if (roll < 2000) {
             GameObject[] keyboards = GameObject.FindGameObjectsWithTag("NagativeKeyBoard");
-            for (int obj = 0; obj < keyboards.Length; obj++) {
-                if (!keyboards[obj].name.Contains("Boss")) {
-                    keyboards[obj].GetComponent<KeyBoardControl>().Disapeear(true);
+            for (int i = 0; i < keyboards.Length; i++) {
+                if (!keyboards[i].name.Contains("Boss")) {
+                    keyboards[i].GetComponent<KeyBoardControl>().Disapeear(true);
                     break;
                 }
             }
