@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// </summary>
 public static class CSVLoader {
 
-	public static List<string[]> LoadSCVtoList(string text) {
+	public static List<string[]> LoadCSVtoList(string text) {
 		List<string[]> rows = new List<string[]>();
 		string[] lines = text.Split('\n');
 		for (int i = 1; i < lines.Length; i++) {

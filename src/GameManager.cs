@@ -168,19 +168,19 @@ public class GameManager : MonoBehaviour {
         Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Floor"), LayerMask.NameToLayer("Default"));
         LoopSound = GameObject.Find("LoopSound").audio;
         if (GetComponent<TestMode>().enabled) {
-            UserData.characterAttribute = CSVLoader.LoadSCVtoList(Resources.Load<TextAsset>("CharacterInfo").text);
+            UserData.characterAttribute = CSVLoader.LoadCSVtoList(Resources.Load<TextAsset>("CharacterInfo").text);
             GetComponent<TestMode>().Init();
         }
         character = ( (GameObject)Instantiate( Resources.Load<GameObject>( "Characters/Character" + UserData.SelectCharacter ) ) ).GetComponent<CharacterControl>();
 
-        MonsterData.DB = CSVLoader.LoadSCVtoList( Resources.Load<TextAsset>( "MonsterDB" ).text );
-        MonsterData.TypeDB = CSVLoader.LoadSCVtoList( Resources.Load<TextAsset>( "MonsterTypeDB" ).text );
-        MonsterData.BossDB = CSVLoader.LoadSCVtoList( Resources.Load<TextAsset>( "BossDB" ).text );
-        MonsterData.DropItem = CSVLoader.LoadSCVtoList( Resources.Load<TextAsset>( "DropItem" ).text );
+        MonsterData.DB = CSVLoader.LoadCSVtoList( Resources.Load<TextAsset>( "MonsterDB" ).text );
+        MonsterData.TypeDB = CSVLoader.LoadCSVtoList( Resources.Load<TextAsset>( "MonsterTypeDB" ).text );
+        MonsterData.BossDB = CSVLoader.LoadCSVtoList( Resources.Load<TextAsset>( "BossDB" ).text );
+        MonsterData.DropItem = CSVLoader.LoadCSVtoList( Resources.Load<TextAsset>( "DropItem" ).text );
         MonsterData.DeepAbyssDB = JsonFx.Json.JsonReader.Deserialize<Dictionary<string, string>[]>( Resources.Load<TextAsset>( "DeepAbyssDB" ).text );
 
-        StageDB = CSVLoader.LoadSCVtoList( Resources.Load<TextAsset>( "StageLevelDB" ).text );
-        StageType = CSVLoader.LoadSCVtoList( Resources.Load<TextAsset>( "StageTypeDB" ).text );
+        StageDB = CSVLoader.LoadCSVtoList( Resources.Load<TextAsset>( "StageLevelDB" ).text );
+        StageType = CSVLoader.LoadCSVtoList( Resources.Load<TextAsset>( "StageTypeDB" ).text );
     }
 
     private void Start() {
@@ -472,7 +472,7 @@ public class GameManager : MonoBehaviour {
         slow = 1;
     }
 
-    public void DefEvatopm( int damage , string animationName , string soundName) {
+    public void DefEvasion( int damage , string animationName , string soundName) {
         float pos;
         if ( damage == 0 ) {
             PathologicalGames.PoolManager.Pools[PoolName].Spawn( "HudText" ).GetComponent<HudTextControl>().Spawn( damage, instance.character.gameObject.transform.position, HudTextControl.AttackType.Block, 1 );
@@ -579,7 +579,7 @@ public class GameManager : MonoBehaviour {
                             }
                         }
 
-                        DefEvatopm(0, "Defense", "Shield");
+                        DefEvasion(0, "Defense", "Shield");
 
                         PositiveKeyBoardMake("nagative");
                     }
@@ -648,7 +648,7 @@ public class GameManager : MonoBehaviour {
                         attackKeyBoard.gameObject.name = type.ToString() + count;
                         attackKeyBoard.GetComponent<tk2dSprite>().SetSprite("KeyBoard_" + type + count);
                         attackKeyBoard.GetComponent<KeyBoardControl>().KnockBack(0.15f);
-                        DefEvatopm(0, "Defense", "Shield");
+                        DefEvasion(0, "Defense", "Shield");
                     } else if ( type == KeyBoardManager.Type.NagativeBossVeryBoom ) {
                         for (int i = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard.Count - 1; i >= 0; i--) {
                             GameObject keyboard = attackKeyBoard.GetComponentInChildren<BoomRangeControl>().KeyBoard[i];
@@ -688,7 +688,7 @@ public class GameManager : MonoBehaviour {
                         attackKeyBoard.GetComponent<KeyBoardControl>().KnockBack(0.15f);
                     }
 
-                    DefEvatopm(0, "Defense", "Shield");
+                    DefEvasion(0, "Defense", "Shield");
 
                     // Shield blocks give no positive-block refill while they still have HP.
                     if (!type.ToString().Contains( "Shield" ) ) {
@@ -908,7 +908,7 @@ public class GameManager : MonoBehaviour {
                 ComboReset();
             }
             else {
-                instance.DefEvatopm(-1, "Evasion", "Miss");
+                instance.DefEvasion(-1, "Evasion", "Miss");
             }
         }
     }

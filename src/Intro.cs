@@ -9,7 +9,7 @@ public class Intro : MonoBehaviour {
 
 	void Start() {
 		Time.timeScale = 1;
-		UserData.characterAttribute = CSVLoader.LoadSCVtoList(Resources.Load<TextAsset>("CharacterInfo").text);
+		UserData.characterAttribute = CSVLoader.LoadCSVtoList(Resources.Load<TextAsset>("CharacterInfo").text);
 		UserData.Load();
 		UserData.LanguageLoad();
 		Localization.language = UserData.Language.ToString();

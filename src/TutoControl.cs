@@ -94,7 +94,7 @@ public class TutoControl : MonoBehaviour {
 				
 				animation.Stop();
 				
-				GameManager.instance.DefEvatopm(0, "Defense", "Shield");
+				GameManager.instance.DefEvasion(0, "Defense", "Shield");
 			} else if (tutoCount == 4 || tutoCount == 5) {
 				if (tutoCount == 4) {
 					GameManager.instance.monster.Attack(false, false);
@@ -156,7 +156,7 @@ public class TutoControl : MonoBehaviour {
 		DOTween.To(() => tweenstartscale, value => keyboard_3.transform.localScale = value, tweenendscale, 0.5f).SetEase(Ease.Linear).OnComplete(() => {
 			keyboard_3.gameObject.SetActive(false);
 		}).Play();
-		GameManager.instance.DefEvatopm(0, "Defense", "Shield");
+		GameManager.instance.DefEvasion(0, "Defense", "Shield");
 	}
 	
 	public void Tuto_2 () {
