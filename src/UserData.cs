@@ -8,8 +8,8 @@ using System.Linq;
 
 public class UserData
 {
-	private const string fildName = "Warning.byte";// 파일 이름
-	public static ES2Settings settings = new ES2Settings(fildName + "?tag=Setting");
+	private const string fileName = "Warning.byte";// 파일 이름
+	public static ES2Settings settings = new ES2Settings(fileName + "?tag=Setting");
 	public static string  time;
 
 	[Serializable]
@@ -597,14 +597,14 @@ public class UserData
 	}
 
 	public static int GetOwnCharacter(){
-		int lvPerExp=0;
+		int ownCount=0;
 
 		foreach(CharacterInfo ci in charInfo){
 			if(EnctoDecBool(ci.own))
-				lvPerExp++;
+				ownCount++;
 		}
 
-		return lvPerExp;
+		return ownCount;
 	}
 	
 	public static void DataReset(){
@@ -655,7 +655,7 @@ public class UserData
 		}
 
 		settings.tag = Lock.Encrypt("selectCharacter");
-		if(ES2.Exists(fildName, settings))
+		if(ES2.Exists(fileName, settings))
 			DataLoad(ref selectCharacter, "selectCharacter");
 		else
 			SelectCharacter = 0;
@@ -682,8 +682,8 @@ public class UserData
 
 		//기기 데이터 초기화로 서버 연동이 되지 않을 경우대비
 		settings.tag = Lock.Encrypt("charInfo");
-		if(ES2.Exists(fildName, settings)){
-			string saveString = ES2.Load<string>(fildName, settings);
+		if(ES2.Exists(fileName, settings)){
+			string saveString = ES2.Load<string>(fileName, settings);
 			BinaryFormatter bf = new BinaryFormatter();
 			MemoryStream ms = new MemoryStream(Convert.FromBase64String(saveString));
 			CharacterInfo[] temp = bf.Deserialize(ms) as CharacterInfo[];
@@ -697,8 +697,8 @@ public class UserData
 		}
 
 		settings.tag = Lock.Encrypt("equipItem");
-		if(ES2.Exists(fildName, settings)){
-			string saveString = ES2.Load<string>(fildName, settings);
+		if(ES2.Exists(fileName, settings)){
+			string saveString = ES2.Load<string>(fileName, settings);
 			BinaryFormatter bf = new BinaryFormatter();
 			MemoryStream ms = new MemoryStream(Convert.FromBase64String(saveString));
 			Stat temp = bf.Deserialize(ms) as Stat;
@@ -706,8 +706,8 @@ public class UserData
 		}
 
 		settings.tag = Lock.Encrypt("inapplist");
-		if(ES2.Exists(fildName, settings)){
-			string saveString = ES2.Load<string>(fildName, settings);
+		if(ES2.Exists(fileName, settings)){
+			string saveString = ES2.Load<string>(fileName, settings);
 			BinaryFormatter bf = new BinaryFormatter();
 			MemoryStream ms = new MemoryStream(Convert.FromBase64String(saveString));
 			InAppList temp = bf.Deserialize(ms) as InAppList;
@@ -775,38 +775,34 @@ public class UserData
 		return float.Parse(Lock.Decrypt(enc), CultureInfo.InvariantCulture);
 	}
 	
-	public static string EncPlus(string db, int num){
-		string enc = string.Empty;
-		int original = int.Parse(Lock.Decrypt(db));
+	public static string EncPlus(string enc, int num){
+		int original = int.Parse(Lock.Decrypt(enc));
 		original += num;
-		enc = Lock.Encrypt(original.ToString());
-		return enc;
+		return Lock.Encrypt(original.ToString());
 	}
 
-	public static void EncPlus(ref string db, int num){
-		int original = int.Parse(Lock.Decrypt(db));
-		original += num;
-		db = Lock.Encrypt(original.ToString());
-	}
-
-	public static string EncPlus(string db, float num){
-		string enc = string.Empty;
-		float original = float.Parse(Lock.Decrypt(db));
+	public static void EncPlus(ref string enc, int num){
+		int original = int.Parse(Lock.Decrypt(enc));
 		original += num;
 		enc = Lock.Encrypt(original.ToString());
-		return enc;
+	}
+
+	public static string EncPlus(string enc, float num){
+		float original = float.Parse(Lock.Decrypt(enc));
+		original += num;
+		return Lock.Encrypt(original.ToString());
 	}
 	
-	public static void EncPlus(ref string db, float num){
-		float original = float.Parse(Lock.Decrypt(db));
+	public static void EncPlus(ref string enc, float num){
+		float original = float.Parse(Lock.Decrypt(enc));
 		original += num;
-		db = Lock.Encrypt(original.ToString());
+		enc = Lock.Encrypt(original.ToString());
 	}
 
 
 	public static void DataSave<T>(T data, string tag){
 		settings.tag = Lock.Encrypt(tag);
-		ES2.Save(data, fildName, settings);
+		ES2.Save(data, fileName, settings);
 	}
 
 	public static void ClassDataSave<T>(T data, string tag){
@@ -819,7 +815,7 @@ public class UserData
 
 	public static void DataLoad<T>(ref T data, string tag){
 		settings.tag = Lock.Encrypt(tag);
-		if(ES2.Exists(fildName, settings))
-			data = ES2.Load<T>(fildName, settings);
+		if(ES2.Exists(fileName, settings))
+			data = ES2.Load<T>(fileName, settings);
 	}
 }
