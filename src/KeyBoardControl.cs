@@ -90,9 +90,7 @@ public class KeyBoardControl : MonoBehaviour {
             else if (type == KeyBoardManager.Type.Good)
             {
                 // 크리티컬의 판단
-                System.Random r = dice;
-
-                int extraction_val = r.Next(0, 1000);
+                int extraction_val = dice.Next(0, 1000);
                 float cri_extraction_val = extraction_val;
 
                 cri_extraction_val *= 0.1f;
@@ -119,7 +117,7 @@ public class KeyBoardControl : MonoBehaviour {
 				}
 
 			// Positive pieces start at rest at a random x from -0.43 to 0.47 on the lane.
-			transform.position = new Vector3( Convert.ToSingle(UnityEngine.Random.Range(-4300, 4700) * 0.0001f), leftPos.y, sameCount * -0.001f);
+			transform.position = new Vector3( UnityEngine.Random.Range(-4300, 4700) * 0.0001f, leftPos.y, sameCount * -0.001f);
         }
         else
         {
@@ -537,7 +535,6 @@ public class KeyBoardControl : MonoBehaviour {
 
     public static float GetRandomNumber(float minimum, float maximum)
     {
-        System.Random random = dice;
-        return (float)random.NextDouble() * (maximum - minimum) + minimum;
+        return (float)dice.NextDouble() * (maximum - minimum) + minimum;
     }
 }
