@@ -101,15 +101,15 @@ public class MonsterControl : MonoBehaviour
     {
         Vector3 offset = new Vector3();
 
-        Vector3 startPos = this.spine.transform.position;
-        startPos.z = 0.5f;
+        Vector3 skeletonPos = this.spine.transform.position;
+        skeletonPos.z = 0.5f;
 
         // Bone world coordinates are added to the skeleton transform's position, which assumes an
         // unscaled, unrotated skeleton.
         offset.x = spine.skeleton.FindBone(boneName).WorldX;
         offset.y = spine.skeleton.FindBone(boneName).WorldY;
 
-        particle.transform.position = offset + startPos;
+        particle.transform.position = offset + skeletonPos;
     }
 
 
@@ -124,8 +124,8 @@ public class MonsterControl : MonoBehaviour
             {
                 spine.timeScale = 1.0f;
                 SoundManager.PlaySFX("DragonFireBreath");
-                fb = Instantiate(Resources.Load<GameObject>("Effects/_eff/FireBreath")) as GameObject;
-                fb.GetComponent<FireBreathControl>().parent = this.transform;
+                fireBreath = Instantiate(Resources.Load<GameObject>("Effects/_eff/FireBreath")) as GameObject;
+                fireBreath.GetComponent<FireBreathControl>().parent = this.transform;
 
                 DOTween.Shake(() => new Vector3(0, 0, -5), pNewValue =>
                 {
@@ -168,12 +168,12 @@ public class MonsterControl : MonoBehaviour
 	}
 
     /// <summary>
-    /// With Void true only the attack animation plays, with no damage, shake or sound.
+    /// With animationOnly true only the attack animation plays, with no damage, shake or sound.
     /// </summary>
-    public void Attack(bool powerful = false, bool Void = false)
+    public void Attack(bool powerful = false, bool animationOnly = false)
     {
         attackType = KeyBoardManager.AttackType.Normal;
-        if (Void == false)
+        if (animationOnly == false)
         {
             DOTween.Shake(() => new Vector3(0, 0, -5), pNewValue =>
                 {
@@ -196,7 +196,7 @@ public class MonsterControl : MonoBehaviour
     }
 
 
-    GameObject fb;
+    GameObject fireBreath;
     public void Breath()
     {
         attackType = KeyBoardManager.AttackType.Skill;
@@ -269,10 +269,10 @@ public class MonsterControl : MonoBehaviour
                     // after the shield.
                     int lifeSteal = Mathf.RoundToInt(damage * bloodSteal);
                     this.currentHp = currentHp.EncPlus(lifeSteal);
-                    HudTextControl t = PoolManager.Pools["Effect"].Spawn("HudText").GetComponent<HudTextControl>();
-                    t.Spawn(lifeSteal, gameObject.transform.position, HudTextControl.AttackType.Heal, 1);
-                    Transform tr = PoolManager.Pools["Effect"].Spawn("LifeSteal", 1.0f);
-                    tr.transform.position = gameObject.transform.position;
+                    HudTextControl healHud = PoolManager.Pools["Effect"].Spawn("HudText").GetComponent<HudTextControl>();
+                    healHud.Spawn(lifeSteal, gameObject.transform.position, HudTextControl.AttackType.Heal, 1);
+                    Transform lifeStealEffect = PoolManager.Pools["Effect"].Spawn("LifeSteal", 1.0f);
+                    lifeStealEffect.transform.position = gameObject.transform.position;
                     HpBarRefresh();
                 }
                 Vector3 pos = ch.gameObject.transform.position;
@@ -339,19 +339,18 @@ public class MonsterControl : MonoBehaviour
     /// </summary>
     private void HudTextDamageSetting(bool heal, int hudcount, int damage)
     {
-        int count = hudcount;
-        hudDamageArray = new int[count];
-        int d = damage;
-        int v = d / count;
+        hudDamageArray = new int[hudcount];
+        int remaining = damage;
+        int average = remaining / hudcount;
 
-        for (int i = 0; i < count - 1; i++)
+        for (int i = 0; i < hudcount - 1; i++)
         {
-            // Integer Range excludes the max, so values run from v-v/5 to v+v/5-1. The remainder
-            // may be negative if the draws overshoot.
-            hudDamageArray[i] = UnityEngine.Random.Range(v - (v / 5), v + (v / 5));
-            d -= hudDamageArray[i];
+            // Integer Range excludes the max, so values run from average-average/5 to
+            // average+average/5-1. The remainder may be negative if the draws overshoot.
+            hudDamageArray[i] = UnityEngine.Random.Range(average - (average / 5), average + (average / 5));
+            remaining -= hudDamageArray[i];
         }
-        hudDamageArray[hudDamageArray.Length - 1] = d;
+        hudDamageArray[hudDamageArray.Length - 1] = remaining;
     }
 
     private IEnumerator HudText(int hudCount, HudTextControl.AttackType type, float startDelay, float interval)
@@ -405,7 +404,7 @@ public class MonsterControl : MonoBehaviour
             Destroy(particle);
         // The first clear of boss type 11 plays a looping Ending instead of Death, so the END
         // handler never resets it to Wait.
-        if (MonsterData.stageType == MonsterData.StageType.Boss && MonsterData.Type == "11" && UserData.BossClear == false)
+        if (MonsterData.stageType == MonsterData.StageType.Boss && MonsterData.Type == GameResultSystem.JinBossType && UserData.BossClear == false)
         {
             spine.loop = true;
             PlayAnimation("Ending", true);
