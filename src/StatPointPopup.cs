@@ -15,7 +15,7 @@ public class StatPointPopup : MonoBehaviour {
 	public static string levelupCount = Lock.Encrypt("1");
 
 	public GameObject[] buttons;
-	private List<int> rd = new List<int>();
+	private List<int> offered = new List<int>();
 	private string[] bonus = new string[6];
 	private int selectCharacter;
 	private Vector3[] locations =
@@ -43,21 +43,21 @@ public class StatPointPopup : MonoBehaviour {
 		}
 		sp_tuto.SetActive(false);
 		
-		bool cri = false;
+		bool excludeCri = false;
 		// Crit is left out of the draw at 100% total or a base of 165, so capped stats are not
 		// offered.
-		if (UserData.GetCri() >= 100f) 				cri = true;
-		if (!cri) if (UserData.charInfo[UserData.SelectCharacter].Cri(false) >= 165) 				cri = true;
+		if (UserData.GetCri() >= 100f) 				excludeCri = true;
+		if (!excludeCri) if (UserData.charInfo[UserData.SelectCharacter].Cri(false) >= 165) 				excludeCri = true;
 
-		bool evs = false;
+		bool excludeEvs = false;
 		// Evasion is left out at 75% total or a base of 96.
-		if (UserData.GetEvs() >= 75f) 				evs = true;
-		if (!evs) if (UserData.charInfo[UserData.SelectCharacter].Evs(false) >= 96) 				evs = true;
+		if (UserData.GetEvs() >= 75f) 				excludeEvs = true;
+		if (!excludeEvs) if (UserData.charInfo[UserData.SelectCharacter].Evs(false) >= 96) 				excludeEvs = true;
 		
 		// Inside the gacha reveal the drawn character is levelled, otherwise the selected one.
 		if (SoloCharacterPopup.popup) 				selectCharacter = UserData.EncToDecInt(GachaControl.select);
 		else 			selectCharacter = UserData.SelectCharacter;
-		UserData.CharacterInfo clone = UserData.charInfo[selectCharacter];
+		UserData.CharacterInfo info = UserData.charInfo[selectCharacter];
 		
 		if (UserData.LevelTutoClear)
 		{
@@ -66,18 +66,18 @@ public class StatPointPopup : MonoBehaviour {
 			for (int i = 0; i < 3; i++)
 			{
 				int rand = Random.Range (0, 6);
-				if (cri && rand == 3)
+				if (excludeCri && rand == 3)
 				{
 					i--;
 				}
-				else if (evs && rand == 5)
+				else if (excludeEvs && rand == 5)
 				{
 					i--;
 				}
 				else
 				{
-					if (!rd.Contains (rand))
-						rd.Add (rand);
+					if (!offered.Contains (rand))
+						offered.Add (rand);
 					else
 						i--;
 				}
@@ -89,8 +89,8 @@ public class StatPointPopup : MonoBehaviour {
 			{
 				if (Random.Range (0, 100) < 50)
 				{
-					int temp = rd[Random.Range (0, rd.Count)];
-					bonus[temp] = UserData.EncPlus(bonus[temp], 1);
+					int stat = offered[Random.Range (0, offered.Count)];
+					bonus[stat] = UserData.EncPlus(bonus[stat], 1);
 				}
 			}
 		}
@@ -98,14 +98,14 @@ public class StatPointPopup : MonoBehaviour {
 		{
 			// First time the tutorial offers MinAtk, MaxAtk and HP, with HP at 2 because the
 			// walkthrough steers the player to it.
-			rd.Add (0);
-			rd.Add (1);
-			rd.Add (2);
+			offered.Add (0);
+			offered.Add (1);
+			offered.Add (2);
 			bonus[2] = UserData.EncPlus(bonus[2], 1);
 		}
 		
 		int levelupResult = UserData.EncToDecInt(levelupCount);
-		foreach (int i in rd)
+		foreach (int i in offered)
 		{
 			if (i == 0)
 			{
@@ -113,21 +113,21 @@ public class StatPointPopup : MonoBehaviour {
 				// at 3 levels adds 6 base points.
 				buttons[0].transform.Find("Label").GetComponent<UILabel>().text 
 					= Localization.Get("minatk") + "\n+"
-						+ (UserData.GetMinAtk(selectCharacter, clone.MinAtk(false) + UserData.EncToDecInt(bonus[0]) * levelupResult)
+						+ (UserData.GetMinAtk(selectCharacter, info.MinAtk(false) + UserData.EncToDecInt(bonus[0]) * levelupResult)
 						- UserData.GetMinAtk(selectCharacter));
 			}
 			else if (i == 1)
 			{
 				buttons[1].transform.Find("Label").GetComponent<UILabel>().text 
 					= Localization.Get("maxatk") + "\n+"
-						+ (UserData.GetMaxAtk(selectCharacter, clone.MaxAtk() + UserData.EncToDecInt(bonus[1]) * levelupResult)
+						+ (UserData.GetMaxAtk(selectCharacter, info.MaxAtk() + UserData.EncToDecInt(bonus[1]) * levelupResult)
 					   - UserData.GetMaxAtk(selectCharacter));
 			}
 			else if (i == 2)
 			{
 				buttons[2].transform.Find("Label").GetComponent<UILabel>().text 
 					= Localization.Get("hp") + "\n+"
-						+ (UserData.GetHp(selectCharacter, clone.Hp(false) + UserData.EncToDecInt(bonus[2]) * levelupResult)
+						+ (UserData.GetHp(selectCharacter, info.Hp(false) + UserData.EncToDecInt(bonus[2]) * levelupResult)
 						- UserData.GetHp(selectCharacter));
 			}
 			else if (i == 3)
@@ -135,21 +135,21 @@ public class StatPointPopup : MonoBehaviour {
 				// Percent gains are rounded to one decimal: 1.2345 becomes 1.2.
 				buttons[3].transform.Find("Label").GetComponent<UILabel>().text 
 					= Localization.Get("cri") + "\n+"
-						+ ((Mathf.Round((UserData.GetCri(selectCharacter, clone.Cri(false) + UserData.EncToDecInt(bonus[3]) * levelupResult)
+						+ ((Mathf.Round((UserData.GetCri(selectCharacter, info.Cri(false) + UserData.EncToDecInt(bonus[3]) * levelupResult)
 						- UserData.GetCri(selectCharacter)) * 10)) / 10f) + "%";
 			}
 			else if (i == 4)
 			{
 				buttons[4].transform.Find("Label").GetComponent<UILabel>().text 
 					= Localization.Get("cp") + "\n+"
-						+ ((Mathf.Round((UserData.GetCp(selectCharacter, clone.Cp(false) + UserData.EncToDecInt(bonus[4]) * levelupResult)
+						+ ((Mathf.Round((UserData.GetCp(selectCharacter, info.Cp(false) + UserData.EncToDecInt(bonus[4]) * levelupResult)
 						- UserData.GetCp(selectCharacter)) * 10)) / 10f) + "%";
 			}
 			else if (i == 5)
 			{
 				buttons[5].transform.Find("Label").GetComponent<UILabel>().text 
 					= Localization.Get("evs") + "\n+"
-						+ ((Mathf.Round((UserData.GetEvs(selectCharacter, clone.Evs(false) + UserData.EncToDecInt(bonus[5]) * levelupResult)
+						+ ((Mathf.Round((UserData.GetEvs(selectCharacter, info.Evs(false) + UserData.EncToDecInt(bonus[5]) * levelupResult)
 						- UserData.GetEvs(selectCharacter)) * 10)) / 10f) + "%";
 			}
 			
@@ -164,26 +164,26 @@ public class StatPointPopup : MonoBehaviour {
 		}
 
 		// Only the three offered buttons are shown, placed top to bottom in draw order.
-		buttons[rd[0]].SetActive(true);
-		buttons[rd[1]].SetActive(true);
-		buttons[rd[2]].SetActive(true);
+		buttons[offered[0]].SetActive(true);
+		buttons[offered[1]].SetActive(true);
+		buttons[offered[2]].SetActive(true);
 
-		buttons[rd[0]].transform.localPosition = locations[0];
-		buttons[rd[1]].transform.localPosition = locations[1];
-		buttons[rd[2]].transform.localPosition = locations[2];
+		buttons[offered[0]].transform.localPosition = locations[0];
+		buttons[offered[1]].transform.localPosition = locations[1];
+		buttons[offered[2]].transform.localPosition = locations[2];
 		StartCoroutine(ButtonTweenEvent());
 	}
 
 	private IEnumerator ButtonTweenEvent()
 	{
 		yield return new WaitForSeconds(0.2f);
-		buttons[rd[0]].SetActive(true);
+		buttons[offered[0]].SetActive(true);
 		DG.Tweening.DOTween.To(() => 
 		                       {
 									return Vector3.zero;
 								}, value => 
 		                       {
-									buttons[rd[0]].transform.localScale = value;
+									buttons[offered[0]].transform.localScale = value;
 								}, new Vector3(1, 1, 1), 0.5f).SetEase(DG.Tweening.Ease.InQuad).Play();
 		yield return new WaitForSeconds(0.3f);
 		DG.Tweening.DOTween.To(() => 
@@ -191,17 +191,17 @@ public class StatPointPopup : MonoBehaviour {
 									return Vector3.zero;
 								}, value => 
 		                       {
-									buttons[rd[1]].transform.localScale = value;
+									buttons[offered[1]].transform.localScale = value;
 								}, new Vector3(1, 1, 1), 0.5f).SetEase(DG.Tweening.Ease.InQuad).Play();
 		yield return new WaitForSeconds(0.3f);
-		buttons[rd[1]].SetActive(true);
-		buttons[rd[2]].SetActive(true);
+		buttons[offered[1]].SetActive(true);
+		buttons[offered[2]].SetActive(true);
 		DG.Tweening.DOTween.To(() => 
 		                       {
 									return Vector3.zero;
 								}, value => 
 		                       {
-									buttons[rd[2]].transform.localScale = value;
+									buttons[offered[2]].transform.localScale = value;
 								}, new Vector3(1, 1, 1), 0.5f).SetEase(DG.Tweening.Ease.InQuad).OnComplete(OnTweenComplete).Play();
 		yield return null;
 	}
@@ -266,8 +266,7 @@ public class StatPointPopup : MonoBehaviour {
 		if (GameManager.instance)
 		{
 			// agoMaxHP gets max HP from the old base value, so the HP bar starts from there.
-			int afterpower = UserData.GetHp(UserData.SelectCharacter, original);
-			GameManager.instance.character.agoMaxHP = afterpower;
+			GameManager.instance.character.agoMaxHP = UserData.GetHp(UserData.SelectCharacter, original);
 			pos = Common.Find(GameManager.instance.character.pb_hp.gameObject, "T_UserHp").transform;
 		}
 		plus = UserData.EncToDecInt(bonus[2]);
