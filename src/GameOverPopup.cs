@@ -75,15 +75,15 @@ public class GameOverPopup : MonoBehaviour
 		// keeps the lower index.
 		if (RaidData.RaidBattle)
 		{
-			int num = -1;
+			int bestExp = -1;
 			for (int i = 0; i < RaidData.EnableChar.Length; i++)
 			{
 				if (UserData.EnctoDecBool(RaidData.EnableChar[i]))
 				{
-					int num2 = UserData.EncToDecInt(UserData.charInfo[i].exp);
-					if (num < num2)
+					int exp = UserData.EncToDecInt(UserData.charInfo[i].exp);
+					if (bestExp < exp)
 					{
-						num = num2;
+						bestExp = exp;
 						this.raidSelectChar = i;
 					}
 				}
@@ -195,9 +195,9 @@ public class GameOverPopup : MonoBehaviour
 				// for the panel.
 				this.RandomCharacterPack();
 				ShopManager.bonus = Lock.Encrypt("1000");
-				string text = Lock.Decrypt(GameOverPopup.InAppItem);
+				string item = Lock.Decrypt(GameOverPopup.InAppItem);
 				this.inappcharacter.SetActive(true);
-				this.inappcharacter.GetComponent<InAppCharacterPanel>().Show(text);
+				this.inappcharacter.GetComponent<InAppCharacterPanel>().Show(item);
 			}
 			else
 			{
@@ -293,8 +293,7 @@ public class GameOverPopup : MonoBehaviour
 			}
 			else
 			{
-				UnityEngine.GameObject gameObject = Common.PopupCreate("Popup_Message");
-				gameObject.GetComponent<MessagePopup>().Init("notenoughgold", true);
+				Common.PopupCreate("Popup_Message").GetComponent<MessagePopup>().Init("notenoughgold", true);
 			}
 		}
 		else
@@ -331,10 +330,10 @@ public class GameOverPopup : MonoBehaviour
 			GameManager.instance.ReStart();
 			SoundManager.StopSFX();
 			// Every GameOverPopup instance is destroyed, not only this one.
-			GameOverPopup[] array = UnityEngine.Object.FindObjectsOfType<GameOverPopup>();
-			for (int i = array.Length - 1; i >= 0; i--)
+			GameOverPopup[] popups = UnityEngine.Object.FindObjectsOfType<GameOverPopup>();
+			for (int i = popups.Length - 1; i >= 0; i--)
 			{
-				UnityEngine.Object.Destroy(array[i].gameObject);
+				UnityEngine.Object.Destroy(popups[i].gameObject);
 			}
 		}
 	}
@@ -359,15 +358,15 @@ public class GameOverPopup : MonoBehaviour
 	private void CharacterCreate(int count)
 	{
 		this.sp_gameover.SetActive(false);
-		int num = 210;
+		int posY = 210;
 		for (int i = 0; i < count; i++)
 		{
-			GameObject original = (GameObject)Resources.Load("Characters/Character" + GameOverPopup.inappchar[i], typeof(GameObject));
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(original);
-			gameObject.layer = 10;
-			gameObject.transform.parent = this.inappcharacter.transform;
-			gameObject.transform.localScale = Vector3.one * 512f;
-			gameObject.transform.localPosition = new Vector3((float)(-165 + i * 110), (float)num, Mathf.Abs(-0.002f + (float)i * 0.001f));
+			GameObject prefab = (GameObject)Resources.Load("Characters/Character" + GameOverPopup.inappchar[i], typeof(GameObject));
+			GameObject character = (GameObject)UnityEngine.Object.Instantiate(prefab);
+			character.layer = 10;
+			character.transform.parent = this.inappcharacter.transform;
+			character.transform.localScale = Vector3.one * 512f;
+			character.transform.localPosition = new Vector3(-165 + i * 110, posY, Mathf.Abs(-0.002f + i * 0.001f));
 		}
 	}
 }
