@@ -22,8 +22,7 @@ public class ShopManager : MonoBehaviour {
             }
 
             if (null == instance) {
-                GameObject account = new GameObject();
-                instance = account.AddComponent<ShopManager>();
+                instance = new GameObject().AddComponent<ShopManager>();
             }
 
             return instance;
@@ -265,20 +264,20 @@ public class ShopManager : MonoBehaviour {
     }
 
     public static IEnumerator Increase(int gold) {
-        int temp = gold;
-        int minus = 0;
+        int remaining = gold;
+        int step = 0;
         SoundManager.PlaySFXLoop(GameManager.LoopSound, "GoldIncrease", true);
         while (true) {
-            if (temp > 0) {
-                if (temp >= 100) {
-                    minus = 100;
-                } else if (temp >= 10) {
-                    minus = 10;
-                } else if (temp > 0) {
-                    minus = 1;
+            if (remaining > 0) {
+                if (remaining >= 100) {
+                    step = 100;
+                } else if (remaining >= 10) {
+                    step = 10;
+                } else if (remaining > 0) {
+                    step = 1;
                 }
-                temp -= minus;
-                GameManager.instance.t_Gold.text = (int.Parse(GameManager.instance.t_Gold.text.Replace(",", string.Empty), System.Globalization.NumberStyles.AllowThousands) + minus).ToString("N0");
+                remaining -= step;
+                GameManager.instance.t_Gold.text = (int.Parse(GameManager.instance.t_Gold.text.Replace(",", string.Empty), System.Globalization.NumberStyles.AllowThousands) + step).ToString("N0");
             } else {
                 SoundManager.StopSFXObject(GameManager.LoopSound);
                 break;
@@ -336,30 +335,30 @@ public class ShopManager : MonoBehaviour {
 
     public static void CharBuyPopupHide() {
 
-        GameOverPopup rc = GameManager.gameResultSystem.gameoverpopup.GetComponent<GameOverPopup>();
-        rc.inappcharacter.GetComponent<InAppCharacterPanel>().Success();
+        GameOverPopup gameOverPopup = GameManager.gameResultSystem.gameoverpopup.GetComponent<GameOverPopup>();
+        gameOverPopup.inappcharacter.GetComponent<InAppCharacterPanel>().Success();
     }
 
     public static void RaidOneMoreBuySuccess() {
-        GameOverPopup rc = GameManager.gameResultSystem.gameoverpopup.GetComponent<GameOverPopup>();
-        rc.inappraid.SetActive(false);
+        GameOverPopup gameOverPopup = GameManager.gameResultSystem.gameoverpopup.GetComponent<GameOverPopup>();
+        gameOverPopup.inappraid.SetActive(false);
         UserData.DataLoad<string>(ref UserData.selectCharacter, "selectCharacter");
         RaidData.EnableCount = RaidData.EnableCharInit();
-        rc.raidSelectChar = UserData.SelectCharacter;
+        gameOverPopup.raidSelectChar = UserData.SelectCharacter;
         RaidData.EnableCount++;
         if (RaidMapControl.SelectRaid == 1) {
             UserData.RaidTicket++;
         } else if (RaidMapControl.SelectRaid == 2) {
             UserData.RaidTicket1++;
         }
-        rc.raid.SetActive(true);
+        gameOverPopup.raid.SetActive(true);
     }
 
     public static void InAppResultPopupShow() {
-        GameOverPopup rc = GameManager.gameResultSystem.gameoverpopup.GetComponent<GameOverPopup>();
-        rc.inapp.SetActive(false);
+        GameOverPopup gameOverPopup = GameManager.gameResultSystem.gameoverpopup.GetComponent<GameOverPopup>();
+        gameOverPopup.inapp.SetActive(false);
         if (Lock.Decrypt(GameOverPopup.InAppItem) != "RaidOneMore") {
-            rc.result.SetActive(true);
+            gameOverPopup.result.SetActive(true);
         }else {
             GameObject popup = Common.PopupCreate("Popup_Message");
             popup.GetComponent<MessagePopup>().Init("raidonemoresuccess", true);
