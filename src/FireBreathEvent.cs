@@ -24,7 +24,7 @@ public class FireBreathEvent : MonoBehaviour {
     // The fire pieces are on the lane and the clock runs.
     private bool breathing = false;
     private float time;
-    private GameObject text;
+    private GameObject warning;
 
     /// <summary>
     /// Starts the breath cycle over: the first breath comes after the raid's interval.
@@ -60,7 +60,7 @@ public class FireBreathEvent : MonoBehaviour {
         // The warning with the seconds left, if the label prefab is there.
         GameObject prefab = Resources.Load<GameObject>("Effects/_eff/CharN/UI_FireBreath");
         if (prefab) {
-            text = NGUITools.AddChild(GameManager.instance.ui_hudtext, prefab);
+            warning = NGUITools.AddChild(GameManager.instance.ui_hudtext, prefab);
         }
     }
 
@@ -88,8 +88,8 @@ public class FireBreathEvent : MonoBehaviour {
             Fail();
             return;
         }
-        if (text) {
-            text.GetComponentInChildren<UILabel>().text = Localization.Get("firebreathinfo").Replace("##", ((int)time + 1).ToString());
+        if (warning) {
+            warning.GetComponentInChildren<UILabel>().text = Localization.Get("firebreathinfo").Replace("##", ((int)time + 1).ToString());
         }
     }
 
@@ -183,10 +183,10 @@ public class FireBreathEvent : MonoBehaviour {
     /// Removes the breath warning from the screen.
     /// </summary>
     public void TextDelete() {
-        if (text) {
-            Destroy(text);
+        if (warning) {
+            Destroy(warning);
         }
-        text = null;
+        warning = null;
     }
 
     /// <summary>
