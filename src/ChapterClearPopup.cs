@@ -46,26 +46,26 @@ public class ChapterClearPopup : MonoBehaviour {
 			// The integer Range excludes its upper bound, so this is 0 or 1 with equal chance. If
 			// the chosen offer was already used, the panel is hidden rather than showing the other
 			// one.
-			int a = UnityEngine.Random.Range(0,2);
+			int offer = UnityEngine.Random.Range(0,2);
 			
-			if(a == 0 && !UserData.FaceBook){
+			if(offer == 0 && !UserData.FaceBook){
 				this.pb_review.SetActive(true);
 				FB = true;
 				this.sp_char.spriteName = "Character7";
 				this.t_bttext.text = Localization.Get("share");
 				// If the reward character is already owned, gold is offered instead.
 				if(UserData.EnctoDecBool(UserData.charInfo[UserData.EncToDecInt(FaceBookManager.RewardChar)].own)){
-					string r = Localization.Get("postingtext1");
-					r = r.Replace("##",Lock.Decrypt(FaceBookManager.RewardGold) + "G");
-					this.t_info.text = r;
+					string info = Localization.Get("postingtext1");
+					info = info.Replace("##",Lock.Decrypt(FaceBookManager.RewardGold) + "G");
+					this.t_info.text = info;
 				}
 				else{
-					string r = Localization.Get("postingtext0");
-					r = r.Replace("##",Localization.Get("charname" + UserData.EncToDecInt(FaceBookManager.RewardChar)));
-					this.t_info.text = r;
+					string info = Localization.Get("postingtext0");
+					info = info.Replace("##",Localization.Get("charname" + UserData.EncToDecInt(FaceBookManager.RewardChar)));
+					this.t_info.text = info;
 				}
 			}
-			else if(a == 1 && !UserData.Review){
+			else if(offer == 1 && !UserData.Review){
 				this.pb_review.SetActive(true);
 				FB = false;
 				this.sp_char.spriteName = "Character2";
