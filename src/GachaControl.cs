@@ -28,12 +28,6 @@ public class GachaControl : MonoBehaviour
         click.SetActive(false);
         Invoke("SkipOn",2f);
 
-		string gacha = string.Empty;
-		for( int i = 0; i < UserData.gachaPB.Length; i++)
-		{
-			gacha += " " + Lock.Decrypt(UserData.gachaPB[i]) + ",";
-		}
-
 		SoundManager.PlaySFX("Gacha_intro");
 
 		DOTween.To(()=>castle.transform.position,pNewValue => castle.transform.position = pNewValue, new Vector3(0, 0, -0.2f), 1f).SetDelay(1f).SetEase(Ease.OutBounce)
@@ -76,15 +70,15 @@ public class GachaControl : MonoBehaviour
 				}
 			}
 
-			bool allOwnd = false;
+			bool allMaxExp = false;
 			if(allOwn)
 			{
-				allOwnd = true;
+				allMaxExp = true;
 				for(int i=0; i<UserData.charInfo.Length; i++)
 				{
 					if(UserData.EncToDecInt(UserData.charInfo[i].exp) < 7865858)
 					{
-						allOwnd = false;
+						allMaxExp = false;
 						break;
 					}
 				}
@@ -92,7 +86,7 @@ public class GachaControl : MonoBehaviour
 
 			// Only when every character is owned and has exp of at least 7865858 is the result
 			// always a stone.
-			if(allOwnd && allOwn)
+			if(allMaxExp && allOwn)
 			{
 				PowerStone();
                 // The count is raised here because the early return skips the increment below.
