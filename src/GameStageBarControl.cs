@@ -31,18 +31,18 @@ public class GameStageBarControl : MonoBehaviour
         sp_firstOn.enabled = true;
 
         int count = 0;
-        int temp = GameManager.SelectChapter;
-        if (temp > 20)
+        int chapter = GameManager.SelectChapter;
+        if (chapter > 20)
         {
             this.gameObject.SetActive(false);
             return;
         }
         // Counts entries after index 0 up to and including the first one containing "b", which
         // gives count - 2 normal markers.
-        for (int i = 1; i < GameManager.StageType[temp - 1].Length; i++)
+        for (int i = 1; i < GameManager.StageType[chapter - 1].Length; i++)
         {
             count++;
-            if (GameManager.StageType[temp - 1][i].Contains("b"))
+            if (GameManager.StageType[chapter - 1][i].Contains("b"))
             {
                 break;
             }
@@ -50,16 +50,16 @@ public class GameStageBarControl : MonoBehaviour
 
         // Width is split into count - 2 slots and each marker sits mid-slot. count 2 divides by
         // zero.
-        float pos = panel.localSize.x / (count - 2);
-        Create(pos, count);
+        float width = panel.localSize.x / (count - 2);
+        Create(width, count);
     }
     void Create(float width, int count)
     {
         stageOn.Clear();
         for (int i = 0; i < count - 2; i++)
         {
-            UISprite create = NGUITools.AddChild(panel.gameObject, p_sp_stage).GetComponent<UISprite>();
-            stageOn.Add(create);
+            UISprite marker = NGUITools.AddChild(panel.gameObject, p_sp_stage).GetComponent<UISprite>();
+            stageOn.Add(marker);
         }
         StartCoroutine(PlaceStages(width));
     }
