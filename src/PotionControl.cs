@@ -55,13 +55,13 @@ public class PotionControl : MonoBehaviour
     /// </summary>
     public void Reward()
     {
-        int hp = UserData.GetHp();
-        cureHP = Mathf.FloorToInt(hp * 0.1f);
+        int maxHp = UserData.GetHp();
+        cureHP = Mathf.FloorToInt(maxHp * 0.1f);
         agoHp = GameManager.instance.character.currentHp.EncToDecInt();
-        if (GameManager.instance.character.currentHp.EncToDecInt() + cureHP > hp)
+        if (GameManager.instance.character.currentHp.EncToDecInt() + cureHP > maxHp)
         {
-            cureHP = hp - GameManager.instance.character.currentHp.EncToDecInt();
-            GameManager.instance.character.currentHp = hp.ToString().Encrypt();
+            cureHP = maxHp - GameManager.instance.character.currentHp.EncToDecInt();
+            GameManager.instance.character.currentHp = maxHp.ToString().Encrypt();
         }
         else 
         {
@@ -84,7 +84,7 @@ public class PotionControl : MonoBehaviour
     /// </summary>
     IEnumerator Increase()
     {
-        int temp = cureHP;
+        int remaining = cureHP;
         int MaxHp = UserData.GetHp();
         
 
@@ -93,21 +93,21 @@ public class PotionControl : MonoBehaviour
 
         while (true)
         {
-            if (temp <= 0)
+            if (remaining <= 0)
             {
                 SoundManager.StopSFXObject(GameManager.LoopSound);
                 break;
             }
             else
             {
-                if (temp > 10)
+                if (remaining > 10)
                 {
-                    temp -= 10;
+                    remaining -= 10;
                     agoHp += 10;
                 }
                 else
                 {
-                    temp--;
+                    remaining--;
                     agoHp++;
                 }
                 GameManager.instance.character.pb_hp.value = (float)agoHp / (float)MaxHp;
