@@ -18,17 +18,17 @@ public class RaidPopup : MonoBehaviour {
 	{
 		t_head.text = Localization.Get("raidlongname" + RaidMapControl.SelectRaid);
 
-		float value;
+		float goal;
 		// Piece goal is 30 until character 16 is owned, then 180; the same goals appear in
 		// TreasurePopup and must stay in step.
 		if (!UserData.EnctoDecBool(UserData.charInfo[16].own))
 		{
 			t_info.text = Localization.Get("raininfo1");
-			value = 30f;
+			goal = 30f;
 		}
 		else
 		{
-			value = 180f;
+			goal = 180f;
 			if (!UserData.LegendSword)
 			{
 				t_info.text = Localization.Get("raininfo2");
@@ -44,9 +44,9 @@ public class RaidPopup : MonoBehaviour {
 			Destroy(character);
 			sp_sprite.enabled = true;
 		}
-        t_piece.text = Localization.Get("dragonpiece") + "\n" + UserData.RaidDragonPiece + " / " + value;
-		// value is a float, so this is a fraction, not integer division; 15 pieces of 30 fill 0.5.
-		fs_piece.fillAmount = UserData.RaidDragonPiece / value;
+        t_piece.text = Localization.Get("dragonpiece") + "\n" + UserData.RaidDragonPiece + " / " + goal;
+		// goal is a float, so this is a fraction, not integer division; 15 pieces of 30 fill 0.5.
+		fs_piece.fillAmount = UserData.RaidDragonPiece / goal;
 
 		// Raids other than 1 and 2 leave the start label unchanged.
 		if (RaidMapControl.SelectRaid == 1) {

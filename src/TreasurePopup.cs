@@ -35,16 +35,16 @@ public class TreasurePopup : MonoBehaviour {
 		}
         else if (type == "dragonpiece")
         {
-            int value;
+            int goal;
             // Same 30 / 180 piece goals as RaidPopup.
             if (!UserData.EnctoDecBool(UserData.charInfo[16].own))
             {
                 t_name.text = Localization.Get("raininfo1");
-                value = 30;
+                goal = 30;
             }
             else
             {
-                value = 180;
+                goal = 180;
                 if (!UserData.LegendSword)
                 {
                     t_name.text = Localization.Get("raininfo2");
@@ -56,7 +56,7 @@ public class TreasurePopup : MonoBehaviour {
             }
             t_head.text = Localization.Get("equipitemheader");
             t_head.text = t_head.text.Replace("##", Localization.Get("dragonpiece"));
-            t_info.text = UserData.RaidDragonPiece + " / " + value;
+            t_info.text = UserData.RaidDragonPiece + " / " + goal;
         }
 	}
 
@@ -74,19 +74,19 @@ public class TreasurePopup : MonoBehaviour {
 			GameManager.gameResultSystem.Talk();
 			return;
 		}
-		int i = UserData.EncToDecInt(currentChapter);
+		int chapter = UserData.EncToDecInt(currentChapter);
 		GameManager.gameResultSystem.treasure = null;
 		// Chapters below 11 continue the dialogue; later boss stages may end the game or show the
 		// chapter clear.
-		if (i < 11) GameManager.gameResultSystem.Talk();
+		if (chapter < 11) GameManager.gameResultSystem.Talk();
 		else if (MonsterData.stageType == MonsterData.StageType.Boss)
 		{
 			// Boss type 11 ends the game only before the first boss clear; type 12 always does.
-			if (MonsterData.Type == "11" && !UserData.BossClear)
+			if (MonsterData.Type == GameResultSystem.JinBossType && !UserData.BossClear)
 			{
 				GameManager.gameResultSystem.GameEnding();
 			}
-			else if (MonsterData.Type == "12")
+			else if (MonsterData.Type == GameResultSystem.AbyssBossType)
 			{
 				GameManager.gameResultSystem.GameEnding();
 			}
