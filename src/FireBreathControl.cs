@@ -19,10 +19,10 @@ public class FireBreathControl : MonoBehaviour {
 	}
 	
 	private void BoneAttach(){
-		Vector3 temp = parent.transform.position;
+		Vector3 parentPos = parent.transform.position;
 		pos.x = parent.GetComponent<SkeletonAnimation>().skeleton.FindBone(boneName).WorldX;
 		pos.y = parent.GetComponent<SkeletonAnimation>().skeleton.FindBone(boneName).WorldY;
-		transform.position = pos + temp + offset;
+		transform.position = pos + parentPos + offset;
 
 		Vector3 vDir = transform.position - GameManager.instance.character.transform.position;
 		vDir.y -= 0.1f;          

@@ -10,10 +10,10 @@ public class InAppCharacterPanel : MonoBehaviour {
 	public UISprite sp_bottom;
 	public GameObject info;
 
-	public void Show (string text) {
-		t_inappcharacter.text = Localization.Get("inapp"+text);
-		t_info1.text = Localization.Get("inapp"+text + "info1");
-		t_info2.text = Localization.Get("inapp"+text + "info2");
+	public void Show (string item) {
+		t_inappcharacter.text = Localization.Get("inapp"+item);
+		t_info1.text = Localization.Get("inapp"+item + "info1");
+		t_info2.text = Localization.Get("inapp"+item + "info2");
 		t_info2.text = t_info2.text.Replace("##", Lock.Decrypt(ShopManager.bonus));
 		
 		sp_bottom.spriteName = "Special3";

@@ -7,7 +7,7 @@ public class InAppPanel : MonoBehaviour {
 	public UILabel t_info2;
 	public UILabel t_btbuy;
 	
-	public void Show (string text) {
+	public void Show (string item) {
 		
 		t_btbuy.text = Localization.Get("tier2") + " " + Localization.Get("buy");
 		
@@ -15,8 +15,8 @@ public class InAppPanel : MonoBehaviour {
 			t_btbuy.text = Localization.Get("tier3") + " " + Localization.Get("buy");
 		}
 		
-		t_inapp.text = Localization.Get("inapp"+text);
-		t_info1.text = Localization.Get("inapp"+text + "info1");
+		t_inapp.text = Localization.Get("inapp"+item);
+		t_info1.text = Localization.Get("inapp"+item + "info1");
 		
 	}
 }
